@@ -1,0 +1,9 @@
+namespace Quanedex.ApplicationManagement.Feed.V1 {
+    using System.Xml.Serialization;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.9032.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://quanedex.de/namespace/appmg/1")]
+    public partial class ManualRolloutType {
+    }
+}
