@@ -22,7 +22,7 @@ public static class SafeAccess
     private static readonly HashSet<string> CachedValidPaths = new();
     private static readonly HashSet<string> CachedValidRegistryKeys = new();
 
-    public static void ValidatePath(string path, bool isDirectory)
+    public static void ValidatePath(string path, bool isDirectory = false)
     {
         if (!IsPathValid(path, isDirectory))
         {

@@ -22,10 +22,10 @@ namespace Quanedex.ApplicationManagement
         }
 
         public void Report(string value) =>
-            _progress?.Report(new TaskStatus(_operation, _targetPath, status: value));
+            _progress?.Report(new TaskStatus(_operation, _targetPath, description: value));
 
         public void Report(StatusAndProgress value) =>
-            _progress?.Report(new TaskStatus(_operation, _targetPath, value.Status, value.Progress));
+            _progress?.Report(new TaskStatus(_operation, _targetPath, value.Progress, description: value.Status));
     }
 
     internal readonly struct StatusAndProgress

@@ -51,8 +51,12 @@ namespace Quanedex.Net
 
 		/// <summary>
 		/// Erstellt einen Anbieter zum Abruf und zur Änderung der Proxy-Konfiguration
+		/// (außerhalb von Windows aus den Umgebungsvariablen)
 		/// </summary>
-		public static IHttpProxyConfigurationProvider CreateProvider() => new WindowsProxyConfigurationProvider();
+		public static IHttpProxyConfigurationProvider CreateProvider() =>
+			Environment.OSVersion.Platform == PlatformID.Win32NT
+				? new WindowsProxyConfigurationProvider()
+				: new UnixProxyConfigurationProvider();
 
 		/// <summary>
 		/// Konfiguriert einen Proxy-Provider anhand der angegebenen Optionen

@@ -14,7 +14,7 @@ namespace Quanedex.ApplicationManagement.Connector
 
         public abstract IIpcInterface GetInterface();
 
-        public async static Task<VerctlConnector> ElevateAsync(RequestOriginType origin, string dataDirectory, bool supportsAutoElevation, bool currentProcessIsVerctl, VerctlFinder finder)
+        public async static Task<VerctlConnector> ElevateAsync(RequestOriginType origin, string dataDirectory, bool supportsAutoElevation, bool currentProcessIsVerctl, VerctlFinder finder = null)
         {
             if (supportsAutoElevation && !AppmgConfiguration.DisableAutoElevation && PlatformDependent.Get().IsWindows)
             {
@@ -27,7 +27,7 @@ namespace Quanedex.ApplicationManagement.Connector
             return result;
         }
 
-        public static Task<VerctlConnector> StartAsync(RequestOriginType origin, string dataDirectory, bool currentProcessIsVerctl, VerctlFinder finder)
+        public static Task<VerctlConnector> StartAsync(RequestOriginType origin, string dataDirectory, bool currentProcessIsVerctl, VerctlFinder finder = null)
         {
             return LaunchProcessAsync(origin, dataDirectory, currentProcessIsVerctl, elevate: false, finder);
         }

@@ -51,7 +51,7 @@ namespace Quanedex.ApplicationManagement.Feed
             }
 
             using (FileStream stream = File.OpenRead(feedPath))
-                return new FeedAdministration(FeedSerializer.DeserializeFeedType(stream), rootPath, key);
+                return new FeedAdministration(FeedSerializer.DeserializeFeedType(stream, keys: null), rootPath, key);
         }
 
         /// <summary>
@@ -609,7 +609,7 @@ namespace Quanedex.ApplicationManagement.Feed
             }
 
             using (FileStream fs = File.OpenRead(channelContent))
-                return FeedSerializer.DeserializeChannelContentType(fs);
+                return FeedSerializer.DeserializeChannelContentType(fs, keys: null);
         }
         #endregion
 
@@ -635,7 +635,7 @@ namespace Quanedex.ApplicationManagement.Feed
                 if (!create)
                 {
                     using (FileStream fs = File.OpenRead(_versionPath))
-                        _version = FeedSerializer.DeserializeVersionContentType(fs);
+                        _version = FeedSerializer.DeserializeVersionContentType(fs, keys: null);
                 }
                 else
                 {

@@ -48,7 +48,7 @@ namespace Quanedex.ApplicationManagement.Feed
                     var srcVersions = sourceVersions?.QueryVersions(feed).ToArray();
                     var srcAdmins = srcVersions?.Select(x => feed.OpenVersion(x, false)).ToArray();
 
-                    administration.OpenVersion(version, createIfNew: true)
+                    administration.OpenVersion(version, create: true)
                         .CopyFrom(feed.OpenVersion(version, false), srcAdmins).Save();
                     administration.AddVersionToChannel(version, releaseDate, channel, srcVersions, metadata);
                 }

@@ -12,16 +12,16 @@ namespace Quanedex.ApplicationManagement.Feed
             if (version.File == null || version.File.Count < 1)
                 throw new ApplicationManagementException(ErrorCode.InvalidVersionContent, "Version enthält keine Dateien");
 
-            var validPaths = new HashSet<string>(version.File.Select(x => x.path));
+            var validPaths = new HashSet<string>(version.File.Select(x => x.Path));
             if (!validPaths.Contains("appInfo.xml"))
                 throw new ApplicationManagementException(ErrorCode.InvalidVersionContent, "Version enthält keine appInfo.xml");
             if (validPaths.Contains("versionInfo.xml"))
                 throw new ApplicationManagementException(ErrorCode.InvalidVersionContent, "Version enthält versionInfo.xml");
 
-            if (version.Launcher != null)
-                foreach (var item in version.Launcher)
-                    if (!validPaths.Contains(item.path))
-                        throw new ApplicationManagementException(ErrorCode.InvalidVersionContent, $"Version enthält nicht den erforderlichen Launcher {item.path}");
+            if (version.Launchers != null)
+                foreach (var item in version.Launchers)
+                    if (!validPaths.Contains(item.Path))
+                        throw new ApplicationManagementException(ErrorCode.InvalidVersionContent, $"Version enthält nicht den erforderlichen Launcher {item.Path}");
             if (version.BeforeExecute != null)
                 foreach (var item in version.BeforeExecute)
                     Validate(validPaths, item);
@@ -32,8 +32,8 @@ namespace Quanedex.ApplicationManagement.Feed
 
         private static void Validate(HashSet<string> validPaths, CommandType command)
         {
-            if (!validPaths.Contains(command.path))
-                throw new ApplicationManagementException(ErrorCode.InvalidVersionContent, $"Version enthält nicht das erforderliche Tool {command.path}");
+            if (!validPaths.Contains(command.Path))
+                throw new ApplicationManagementException(ErrorCode.InvalidVersionContent, $"Version enthält nicht das erforderliche Tool {command.Path}");
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Quanedex.ApplicationManagement.Ipc
 
     public class FlagType
     {
-        public FlagType(string value, bool important)
+        public FlagType(string value, bool important = false)
         {
             Value = value;
             Important = important;

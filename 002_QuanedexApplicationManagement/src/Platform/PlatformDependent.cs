@@ -19,8 +19,7 @@ namespace Quanedex.ApplicationManagement.Platform
     public const string ConfigurationProxyPassword = "ProxyPassword";
 
     /// <summary>
-    /// GetImpl always builds the Windows implementation, so Get returns that instance on every
-    /// platform.
+    /// GetImpl builds the Windows implementation on Windows and the Unix implementation elsewhere.
     /// </summary>
     private static readonly Lazy<PlatformDependent> InstanceLazy = new Lazy<PlatformDependent>(GetImpl);
 
@@ -69,7 +68,7 @@ namespace Quanedex.ApplicationManagement.Platform
 
     private static PlatformDependent GetImpl()
     {
-      return new Windows();
+      return Environment.OSVersion.Platform == PlatformID.Win32NT ? new Windows() : new Unix();
     }
   }
 

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using VersionInfoType = Quanedex.ApplicationManagement.Configuration.VersionInfoType;
+using LegalAgreementType = Quanedex.ApplicationManagement.Feed.LegalAgreementType;
 
 
 namespace Quanedex.ApplicationManagement.Update

@@ -14,7 +14,7 @@ namespace Quanedex.ApplicationManagement.Update
 
         public IncrementalUpdateEngine(string rootPath, RequestFlags flags, string targetVersion) : base(rootPath, flags, targetVersion)
         {
-            var cleanup = new UpdateEngineCleanup(rootPath, downgradeCleanup: false);
+            var cleanup = new UpdateEngineCleanup(rootPath, cleanAdditionalPaths: false);
             cleanup.Run();
         }
 

@@ -58,9 +58,9 @@ namespace Quanedex.ApplicationManagement.Update
             }
         }
 
-        public static void Cleanup()
+        public static void Cleanup(InvocationInfo info)
         {
-            string cacheDirPath = Path.Combine(PlatformDependent.Get().GetDataDirectory(), CacheDir);
+            string cacheDirPath = Path.Combine(info.DataDirectory, CacheDir);
 
             var filesToDelete = Directory.EnumerateFiles(cacheDirPath, BlobPrefix + "*." + BlobExtension, SearchOption.AllDirectories)
                 .Concat(Directory.EnumerateFiles(cacheDirPath, InProgressFile, SearchOption.AllDirectories));

@@ -87,6 +87,12 @@ namespace Quanedex.ApplicationManagement.Verctl
 
         public bool DontDeleteLocalBlobs { get; }
 
+        /// <summary>
+        /// Set while checking an application that is not installed yet, which has no installed
+        /// data beyond its install request.
+        /// </summary>
+        public bool IgnoreMissingExtendedData { get; set; }
+
         public List<FlagType> RequestFlags { get; }
 
         public void ClearCachedApplications() => _cachedAvailableApplications = null;

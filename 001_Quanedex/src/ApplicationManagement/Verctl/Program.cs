@@ -613,7 +613,7 @@ Weitere Informationen über die Benutzung dieses Programms finden Sie in unserem
 
         private Task RunCleanup()
         {
-            LocalBlobRepository.Cleanup();
+            LocalBlobRepository.Cleanup(_info);
             return Task.FromResult(0);
         }
 
