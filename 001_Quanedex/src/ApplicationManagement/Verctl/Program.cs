@@ -37,6 +37,9 @@ namespace Quanedex.ApplicationManagement.Verctl
             var isAutoElevated = cli.GetPositionalValues().FirstOrDefault() == "svc";
             var program = new Program(cli, isAutoElevated);
             program.Run();
+            // Ends at once: under Mono, returning from Main can wait up to a minute for an idle
+            // thread-pool thread.
+            Environment.Exit(Environment.ExitCode);
         }
 
         private void InitLogging()
