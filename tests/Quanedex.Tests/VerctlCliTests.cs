@@ -24,7 +24,7 @@ namespace Quanedex.Tests
         {
             using var installation = new VerctlInstallation();
 
-            Assert.Equal(0, installation.Run("after-install").ExitCode);
+            Assert.Equal(0, installation.Run("after-install", "--target-config", "./targets.xml").ExitCode);
             Assert.Contains("<TargetConfiguration", File.ReadAllText(installation.TargetsPath));
 
             Assert.Equal(0, installation.Run("before-uninstall", "--target-config", "./targets.xml").ExitCode);
@@ -35,7 +35,7 @@ namespace Quanedex.Tests
         public void AddRegistersApplicationThatListShowsWithoutVersion()
         {
             using var installation = new VerctlInstallation();
-            installation.Run("after-install");
+            installation.Run("after-install", "--target-config", "./targets.xml");
             var appPath = installation.CreateApplicationFolder("app", "demo-app");
 
             Assert.Equal(0, installation.Run("add", "app", "--target-config", "./targets.xml").ExitCode);
@@ -48,7 +48,7 @@ namespace Quanedex.Tests
         public void RemoveTakesApplicationOutOfTargets()
         {
             using var installation = new VerctlInstallation();
-            installation.Run("after-install");
+            installation.Run("after-install", "--target-config", "./targets.xml");
             installation.CreateApplicationFolder("app", "demo-app");
             installation.Run("add", "app", "--target-config", "./targets.xml");
 
@@ -62,7 +62,7 @@ namespace Quanedex.Tests
         public void AddOfFolderWithoutAppInfoFailsInGerman()
         {
             using var installation = new VerctlInstallation();
-            installation.Run("after-install");
+            installation.Run("after-install", "--target-config", "./targets.xml");
             Directory.CreateDirectory(Path.Combine(installation.Root, "empty"));
 
             var result = installation.Run("add", "empty", "--target-config", "./targets.xml");
@@ -90,7 +90,7 @@ namespace Quanedex.Tests
         public void GuiWithoutInstalledToolFails()
         {
             using var installation = new VerctlInstallation();
-            installation.Run("after-install");
+            installation.Run("after-install", "--target-config", "./targets.xml");
 
             var result = installation.Run("gui", "--target-config", "./targets.xml");
 

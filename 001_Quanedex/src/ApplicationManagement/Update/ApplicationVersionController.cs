@@ -272,7 +272,11 @@ namespace Quanedex.ApplicationManagement.Update
                         additionalInstallElements.Undo();
 
                         if (parameters.InstalledVersionInfo == null)
+                        {
+                            // The engine's lock file would keep the folder from being empty.
+                            engine.Dispose();
                             Uninstaller.PerformFinalRootPathCleanup(_application.RootPath);
+                        }
                     }
                     catch (Exception err2)
                     {

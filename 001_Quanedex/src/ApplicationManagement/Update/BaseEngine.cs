@@ -79,19 +79,19 @@ namespace Quanedex.ApplicationManagement.Update
                         {
                             string line = args.Data.Trim();
                             Logger.Log($"Tool-Ausgabe [{toolName}]: {line}");
-                            if (line.StartsWith("##fenbefen_update_error "))
+                            if (line.StartsWith("##dlverctl_update_error "))
                             {
-                                string? text = Utf8SafeEncoding.Decode(line.Substring("##fenbefen_update_error ".Length));
+                                string? text = Utf8SafeEncoding.Decode(line.Substring("##dlverctl_update_error ".Length));
                                 updateError = text ?? "Die Fehlermeldung konnte nicht konvertiert werden.";
                             }
-                            else if (line.StartsWith("##fenbefen_set_status "))
+                            else if (line.StartsWith("##dlverctl_set_status "))
                             {
-                                string? status = Utf8SafeEncoding.Decode(line.Substring("##fenbefen_set_status ".Length));
+                                string? status = Utf8SafeEncoding.Decode(line.Substring("##dlverctl_set_status ".Length));
 
                                 if (status != null)
                                     progress?.Report(status);
                             }
-                            else if (line.StartsWith("##fenbefen_require_reboot"))
+                            else if (line.StartsWith("##dlverctl_require_reboot"))
                             {
                                 ResultFlags.RebootRequired = true;
                             }

@@ -12,7 +12,7 @@ namespace Quanedex.ApplicationManagement.Update
         private static readonly string[] AllowedFileNames = new[]
         {
             BaseEngine.LockFileName,
-            ".dalnevik_managed_marker",
+            VerctlManagedMarker.FileName,
         };
 
         public static bool IsInstallationTargetPathEmpty(string target, string applicationName)

@@ -122,6 +122,8 @@ namespace Quanedex.ApplicationManagement.Update
                 File.Delete(filePath);
             }
 
+            // The own lock file would keep the folder from being empty.
+            _lockFile.Dispose();
             if (!Directory.EnumerateFileSystemEntries(_path).Any())
                 Directory.Delete(_path);
         }

@@ -73,6 +73,8 @@ namespace Quanedex.ApplicationManagement.Update
             // Lösche nun leeres Verzeichnis
             if (Directory.Exists(RootPath))
             {
+                // The engine's lock file would keep the folder from being empty.
+                Dispose();
                 PerformFinalRootPathCleanup(RootPath);
             }
 

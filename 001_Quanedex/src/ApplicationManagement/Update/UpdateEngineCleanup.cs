@@ -61,7 +61,7 @@ namespace Quanedex.ApplicationManagement.Update
         private IEnumerable<string> EnumerateCleanupPaths()
         {
             // Lösche temporäre Dateien vom Start her
-            foreach (var path in Directory.EnumerateFiles(_targetPath, ".*.dvctl_tmp*", SearchOption.AllDirectories))
+            foreach (var path in Directory.EnumerateFiles(_targetPath, ".*." + BaseEngine.TmpSuffixStart + "*", SearchOption.AllDirectories))
                 yield return path;
 
             if (_cleanAdditionalPaths)

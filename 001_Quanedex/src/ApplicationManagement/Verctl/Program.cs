@@ -357,7 +357,7 @@ Weitere Informationen über die Benutzung dieses Programms finden Sie in unserem
                 {
                     throw new ApplicationManagementException(ErrorCode.InvalidOperation, "\"check\" nicht erlaubt bei Angabe einer Version");
                 }
-                if (targetsArr.Length != 1 && targetsArr[0] is null)
+                if (targetsArr.Length != 1 || targetsArr[0] is null)
                 {
                     throw new ApplicationManagementException(ErrorCode.InvalidOperation, "Angabe einer Version erfordert Angabe einer einzelnen Anwendung");
                 }
@@ -815,7 +815,7 @@ Weitere Informationen über die Benutzung dieses Programms finden Sie in unserem
                 {
                     throw new ApplicationManagementException(ErrorCode.InvalidOperation, "Archiv existiert nicht");
                 }
-                var builder = new UriBuilder(new Uri(archivArg)) { Scheme = "dar" };
+                var builder = new UriBuilder(new Uri(Path.GetFullPath(archivArg))) { Scheme = "dar" };
                 return builder.Uri.ToString();
             }
 
