@@ -2,13 +2,16 @@
  * Example of the library's API for other programs:
  *   publish  - a publisher adds a version of an application to a signed feed (FeedAdministration),
  *   export   - and writes one channel of it into a .dar archive (FeedAdministrationExport),
- *   tool     - a program shipped in a version reports to verctl while it installs (ToolOutput).
+ *   tool     - a program shipped in a version reports to verctl while it installs (ToolOutput),
+ *   check    - a host application looks for updates of itself in the background
+ *              (EmbeddedUpdateController).
  */
 using System;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using Quanedex.ApplicationManagement;
 using Quanedex.ApplicationManagement.Configuration;
 using Quanedex.ApplicationManagement.Feed;
@@ -23,7 +26,8 @@ namespace Quanedex.Example
   quanedex-example publish <feeds> <app> <version> --key <pfx> --password <pw> [--channel <kanal>]
                    [--after-execute <datei> [--arguments <argumente>]] [--agreement <datei> --agreement-version <v>]
   quanedex-example export <feeds> <archiv.dar> --key <pfx> --password <pw> [--channel <kanal>]
-  quanedex-example tool status <text> | reboot | fail <text>";
+  quanedex-example tool status <text> | reboot | fail <text>
+  quanedex-example check -- <installierte-anwendung> [download]";
 
         public static int Main(string[] args)
         {
@@ -41,6 +45,9 @@ namespace Quanedex.Example
                         return 0;
                     case "tool" when positional.Count >= 2:
                         return Tool(positional[1], positional.ElementAtOrDefault(2));
+                    case "check" when positional.Count is 2 or 3:
+                        Check(positional[1], positional.ElementAtOrDefault(2) == "download");
+                        return 0;
                     default:
                         Console.Error.WriteLine(Usage);
                         return 1;
@@ -126,6 +133,34 @@ namespace Quanedex.Example
                     Console.Error.WriteLine(Usage);
                     return 1;
             }
+        }
+
+        /// <summary>
+        /// Runs one background check for updates of the application installed at rootPath (with
+        /// download when asked) and prints the controller's state as it changes.
+        /// </summary>
+        private static void Check(string rootPath, bool download)
+        {
+            // One check only: the loop then waits without a timer until Dispose.
+            using var controller = new EmbeddedUpdateController(Path.GetFullPath(rootPath))
+            {
+                DownloadUpdatesInBackground = download,
+                UpdateCheckInterval = Timeout.InfiniteTimeSpan,
+            };
+            using var checkEnded = new ManualResetEventSlim();
+            controller.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName == nameof(controller.StatusText))
+                    Console.WriteLine("Status: " + controller.StatusText);
+                else if (e.PropertyName == nameof(controller.UpdatesAvailable))
+                    Console.WriteLine("Updates verfügbar: " + (controller.UpdatesAvailable ? "ja" : "nein"));
+                else if (e.PropertyName == nameof(controller.Exception) && controller.Exception != null)
+                    Console.WriteLine("Fehler: " + controller.Exception.Message);
+                else if (e.PropertyName == nameof(controller.Working) && !controller.Working)
+                    checkEnded.Set();
+            };
+            controller.Start();
+            checkEnded.Wait();
         }
 
         /// <summary>

@@ -30,6 +30,11 @@ namespace Quanedex.Tests
                 {
                     var context = await _listener.GetContextAsync();
                     var path = Path.Combine(root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
+                    if (path.EndsWith(".bin"))
+                    {
+                        await Task.Delay(BlobDelay);
+                    }
+
                     if (File.Exists(path))
                     {
                         var data = File.ReadAllBytes(path);
@@ -47,6 +52,9 @@ namespace Quanedex.Tests
         }
 
         public string Url { get; }
+
+        /// <summary>How long each blob request waits before its answer, as on a slow line.</summary>
+        public TimeSpan BlobDelay { get; set; }
 
         public void Dispose()
         {

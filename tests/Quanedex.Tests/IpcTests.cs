@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Quanedex.ApplicationManagement;
 using Quanedex.ApplicationManagement.Connector;
 using Quanedex.ApplicationManagement.Ipc;
 using Quanedex.ApplicationManagement.Platform;
 using Xunit;
+using TaskStatus = Quanedex.ApplicationManagement.TaskStatus;
 
 namespace Quanedex.Tests
 {
@@ -46,6 +50,80 @@ namespace Quanedex.Tests
 
             Assert.Equal(ErrorCode.TargetNotFound, exception.Code);
             Assert.Equal("Es wurden keine Anwendungen mit dem angegebenen Namen gefunden", exception.Message);
+        }
+
+        /// <summary>
+        /// A version's tool reports its status and asks for a reboot while the worker installs it.
+        /// </summary>
+        [Fact]
+        public async Task TaskRequestReportsProgressAndResultFlags()
+        {
+            using var installation = new VerctlInstallation();
+            var feed = new TestFeed(installation.Root, "http://127.0.0.1:9/");
+            feed.Publish("1.0", configure: version =>
+            {
+                version.AddAfterExecute(new CommandType("quanedex-example.exe", "tool status \"Dienst eingerichtet\""));
+                version.AddAfterExecute(new CommandType("quanedex-example.exe", "tool reboot"));
+            }, addFiles: TestFeed.AddExampleTool);
+            var dar = feed.ExportDar("stable", Path.Combine(installation.Root, "demo.dar"));
+            var target = new InstallRequestTargetType(TestFeed.Name, Path.Combine(installation.Root, "app"), null,
+                new List<string> { "dar:" + dar }, new List<byte[]> { File.ReadAllBytes(TestFeed.CertificatePath) });
+            using var connector = await StartWorkerAsync(installation);
+
+            var task = connector.GetInterface().RequestAsync(new InstallRequestType(new List<InstallRequestTargetType> { target }));
+            var statuses = new List<TaskStatus>();
+            task.PropertyChanged += (_, _) => statuses.Add(task.Status!);
+            await task.AsTask();
+
+            Assert.Contains(statuses, x => x.Operation == TaskStatusOperation.Download && x.TargetPath == target.TargetPath);
+            Assert.Contains(statuses, x => x.Description == "Dienst eingerichtet");
+            Assert.True(task.ResultFlags!.RebootRequired);
+            Assert.False(task.ResultFlags.NoChanges);
+        }
+
+        [Fact]
+        public async Task CancelStopsRunningDownload()
+        {
+            using var installation = new VerctlInstallation();
+            using var server = new FeedServer(Path.Combine(installation.Root, "feeds"));
+            var feed = new TestFeed(installation.Root, server.Url);
+            feed.Publish("1.0");
+            Assert.Equal(0, installation.RunInstalled("install", TestFeed.Name, "--feed", server.Url, "--key", "cert.pem", "--path", "app").ExitCode);
+            feed.Publish("1.1");
+            server.BlobDelay = TimeSpan.FromSeconds(3);
+            using var connector = await StartWorkerAsync(installation);
+            using var cts = new CancellationTokenSource();
+
+            var task = connector.GetInterface().RequestAsync(new UpdateRequestType(new List<UpdateRequestTargetType>
+            {
+                new UpdateRequestTargetType(Path.Combine(installation.Root, "app"), UpdateOperationType.DownloadOnly, "1.1")
+            }), cts.Token);
+            task.PropertyChanged += (_, _) =>
+            {
+                if (task.Status!.Operation == TaskStatusOperation.Download)
+                    cts.Cancel();
+            };
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => task.AsTask());
+        }
+
+        [Fact]
+        public async Task WorkerEndsWithItsClientAndOpenRequestsFail()
+        {
+            using var installation = new VerctlInstallation();
+            var client = new IpcClient(RequestOriginType.Manual);
+            using var parent = Process.Start("sleep", "2")!;
+            using var worker = Process.Start(new ProcessStartInfo("mono", $"quanedex-verctl.exe connect {client.PipeName} --pid {parent.Id}")
+            {
+                WorkingDirectory = installation.Root,
+                UseShellExecute = false,
+            })!;
+            await client.WaitForConnection();
+
+            Assert.True(worker.WaitForExit(30000));
+            var exception = await Assert.ThrowsAsync<ApplicationManagementException>(() =>
+                client.RequestAsync(new ListApplicationsRequestType()));
+            Assert.Equal(ErrorCode.IpcFailed, exception.Code);
         }
     }
 }

@@ -123,6 +123,9 @@ namespace Quanedex.ApplicationManagement.Connector
         /// <param name="disposing"><c>true</c>, wenn das Diposing durch Code aufgerufen wurde, <c>false</c>, wenn es vom Garbage Collector ausgelöst wurde</param>
         protected override void Dispose(bool disposing)
         {
+            // Ending the process on purpose is no connection failure; the exit handler would also
+            // read the exit code of the disposed process.
+            _process.EnableRaisingEvents = false;
             base.Dispose(disposing);
             _process.Dispose();
         }

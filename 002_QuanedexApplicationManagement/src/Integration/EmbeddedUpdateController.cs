@@ -275,7 +275,7 @@ namespace Quanedex.ApplicationManagement.Integration
         /// </returns>
         public bool StartChannelSelection(Action? completionAction, out EmbeddedUpdateError errorMessage)
         {
-            string[] args = ["--switch-channel", $"--target \"{_rootPath}\""];
+            string[] args = ["--switch-channel", "--target", _rootPath];
             return StartApplicationManagementProcess(completionAction, args, out errorMessage);
         }
 
@@ -592,10 +592,10 @@ namespace Quanedex.ApplicationManagement.Integration
 
         public void Dispose()
         {
-            // Only signals cancellation; the loop is not awaited before the source is disposed.
+            // Only signals cancellation; the loop is not awaited before the source is disposed, and
+            // the still running loop task is not disposed.
             _cts.Cancel();
             _cts.Dispose();
-            _currentTask?.Dispose();
         }
 
         #region INotifyPropertyChanged
