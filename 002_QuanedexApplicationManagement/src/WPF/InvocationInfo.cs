@@ -190,12 +190,12 @@ public class InvocationInfo : IDisposable
 
     public void Dispose()
     {
-        if (_connectorTask?.Status == TaskStatus.RanToCompletion)
+        if (_connectorTask?.Status == System.Threading.Tasks.TaskStatus.RanToCompletion)
         {
             _connectorTask.Result.Dispose();
         }
 
-        if (_connectorElevatedTask?.Status == TaskStatus.RanToCompletion)
+        if (_connectorElevatedTask?.Status == System.Threading.Tasks.TaskStatus.RanToCompletion)
         {
             _connectorElevatedTask.Result.Dispose();
         }

@@ -61,7 +61,7 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
 
         private void Apply()
         {
-            var applyables = Apps.Select(x => x.CreateApplying()).Where(x => x.Action != ApplyingAction.None).ToList();
+            var applyables = Apps.Select(x => x.CreateApplying()).Where(x => x.Action != UpdateAction.None).ToList();
 
             ShowApplying(applyables, null, false);
         }

@@ -77,7 +77,7 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
 
         private void Apply()
         {
-            var applyables = Apps.SelectMany(x => x.CreateApplying()).Where(x => x.Action != ApplyingAction.None).ToList();
+            var applyables = Apps.SelectMany(x => x.CreateApplying()).Where(x => x.Action != UpdateAction.None).ToList();
 
             ShowApplying(applyables, RequiredLegalAgreements, false);
         }
