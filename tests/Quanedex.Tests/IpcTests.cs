@@ -84,19 +84,15 @@ namespace Quanedex.Tests
         [Fact]
         public async Task CancelStopsRunningDownload()
         {
-            using var installation = new VerctlInstallation();
-            using var server = new FeedServer(Path.Combine(installation.Root, "feeds"));
-            var feed = new TestFeed(installation.Root, server.Url);
-            feed.Publish("1.0");
-            Assert.Equal(0, installation.RunInstalled("install", TestFeed.Name, "--feed", server.Url, "--key", "cert.pem", "--path", "app").ExitCode);
-            feed.Publish("1.1");
-            server.BlobDelay = TimeSpan.FromSeconds(3);
-            using var connector = await StartWorkerAsync(installation);
+            using var demo = new InstalledDemo();
+            demo.Feed.Publish("1.1");
+            demo.Server.BlobDelay = TimeSpan.FromSeconds(3);
+            using var connector = await StartWorkerAsync(demo.Installation);
             using var cts = new CancellationTokenSource();
 
             var task = connector.GetInterface().RequestAsync(new UpdateRequestType(new List<UpdateRequestTargetType>
             {
-                new UpdateRequestTargetType(Path.Combine(installation.Root, "app"), UpdateOperationType.DownloadOnly, "1.1")
+                new UpdateRequestTargetType(demo.AppPath(), UpdateOperationType.DownloadOnly, "1.1")
             }), cts.Token);
             task.PropertyChanged += (_, _) =>
             {
