@@ -49,10 +49,11 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
                 case InvocationInfo.InvocationMode.Install:
                 {
                     var names = info.Targets ?? DeploymentConfiguration.Apps.Select(x => x.Name).ToArray();
-                    var targets = names.Select(name => new CheckForUpdatesRequestTargetType
+                    var installables = names.Select(x => new InstallableModel(GetCommonApplication(x))).ToList();
+                    var targets = installables.Select(x => new CheckForUpdatesRequestTargetType
                     {
-                        Application = name,
-                        Install = new InstallableModel(GetCommonApplication(name)).CreateApplying().CreateInstallRequest(info),
+                        Application = x.Name,
+                        Install = x.CreateApplying().CreateInstallRequest(info),
                     }).ToList();
                     var response = await verctl.RequestAsync(new CheckForUpdatesRequestType(targets)
                     {
@@ -64,7 +65,7 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
 
                     // Not installed yet: no current version.
                     var installed = new HashSet<string>(response.Target.Where(x => x.CurrentVersion != null).Select(x => x.Application));
-                    var installables = names.Where(x => !installed.Contains(x)).Select(x => new InstallableModel(GetCommonApplication(x))).ToList();
+                    installables.RemoveAll(x => installed.Contains(x.Name));
                     var updateApps = InstalledApplicationModel.FromTargets(response.Target.Where(x => x.CurrentVersion != null));
                     var variants = DeploymentConfigurationExtension.GetExtension<DeploymentVariants>();
                     if (variants != null)
