@@ -26,6 +26,15 @@ namespace Quanedex.ApplicationManagement
             return new ErrorType(((int)Code).ToString(), Message);
         }
 
+        /// <summary>
+        /// The reverse of ToError: a code that is no known ErrorCode becomes Unknown.
+        /// </summary>
+        public static ApplicationManagementException FromError(string code, string message)
+        {
+            return new ApplicationManagementException(
+                int.TryParse(code, out var value) && Enum.IsDefined(typeof(ErrorCode), value) ? (ErrorCode)value : ErrorCode.Unknown, message);
+        }
+
         public static IEnumerable<ApplicationManagementException> Unwrap(Exception ex)
         {
             return ExceptionUtils.Unwrap<ApplicationManagementException>(ex);

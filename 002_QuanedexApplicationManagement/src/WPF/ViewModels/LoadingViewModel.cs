@@ -136,8 +136,7 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
             var error = response.Error.FirstOrDefault();
             if (error != null)
             {
-                throw new ApplicationManagementException(
-                    int.TryParse(error.Code, out var code) ? (ErrorCode)code : ErrorCode.Unknown, error.Message);
+                throw ApplicationManagementException.FromError(error.Code, error.Message);
             }
         }
     }
