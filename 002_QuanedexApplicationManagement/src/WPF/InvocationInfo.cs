@@ -122,7 +122,7 @@ public class InvocationInfo : IDisposable
 
     public void SetArchive(string path)
     {
-        OverrideFeedUrl = new UriBuilder(new Uri(path))
+        OverrideFeedUrl = new UriBuilder(new Uri(System.IO.Path.GetFullPath(path)))
         {
             Scheme = "dar",
         }.Uri.ToString();

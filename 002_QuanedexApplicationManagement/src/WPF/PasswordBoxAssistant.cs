@@ -5,13 +5,14 @@ namespace Quanedex.ApplicationManagement.WPF
 {
     /// <summary>
     /// Makes a PasswordBox's password bindable: BoundPassword follows what the user types, and a
-    /// value set from the view model is shown.
+    /// value set from the view model is shown. The default is "", so that a bound value of null
+    /// (an empty password in the view model) still runs the callback that attaches the handler.
     /// </summary>
     public static class PasswordBoxAssistant
     {
         public static readonly DependencyProperty BoundPasswordProperty = DependencyProperty.RegisterAttached(
             "BoundPassword", typeof(string), typeof(PasswordBoxAssistant),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, BoundPasswordChanged));
+            new FrameworkPropertyMetadata("", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, BoundPasswordChanged));
 
         public static string? GetBoundPassword(DependencyObject element) => (string?)element.GetValue(BoundPasswordProperty);
 

@@ -42,7 +42,7 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
             if (error.Code == ErrorCode.CancelWithUrl)
             {
                 Process.Start(new ProcessStartInfo(error.Message) { UseShellExecute = true });
-                Application.Current.Shutdown(1);
+                Application.Current?.Dispatcher.Invoke(() => { Application.Current.Shutdown(1); });
             }
 
             var message = error.Code switch
