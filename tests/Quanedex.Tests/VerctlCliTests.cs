@@ -76,6 +76,8 @@ namespace Quanedex.Tests
         public void CleanupDeletesCachedBlobsOfTheDataFolder()
         {
             using var installation = new VerctlInstallation();
+            Assert.Equal(0, installation.Run("cleanup", "--data", "data").ExitCode);
+
             var cache = Path.Combine(installation.Root, "data", "Cache", "demo-app");
             Directory.CreateDirectory(cache);
             File.WriteAllText(Path.Combine(cache, "blob_ABC.bin"), "x");

@@ -61,6 +61,10 @@ namespace Quanedex.ApplicationManagement.Update
         public static void Cleanup(InvocationInfo info)
         {
             string cacheDirPath = Path.Combine(info.DataDirectory, CacheDir);
+            if (!Directory.Exists(cacheDirPath))
+            {
+                return;
+            }
 
             var filesToDelete = Directory.EnumerateFiles(cacheDirPath, BlobPrefix + "*." + BlobExtension, SearchOption.AllDirectories)
                 .Concat(Directory.EnumerateFiles(cacheDirPath, InProgressFile, SearchOption.AllDirectories));
