@@ -5,10 +5,12 @@
  *   tool     - a program shipped in a version reports to verctl while it installs (ToolOutput),
  *   check    - a host application looks for updates of itself in the background
  *              (EmbeddedUpdateController).
+ *   fetch    - a program downloads a URL with Quanedex.Net's certificate check and proxy.
  */
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
@@ -16,6 +18,8 @@ using Quanedex.ApplicationManagement;
 using Quanedex.ApplicationManagement.Configuration;
 using Quanedex.ApplicationManagement.Feed;
 using Quanedex.ApplicationManagement.Integration;
+using Quanedex.Net;
+using Quanedex.Net.Certificates;
 using Version = Quanedex.ApplicationManagement.Version;
 
 namespace Quanedex.Example
@@ -27,7 +31,8 @@ namespace Quanedex.Example
                    [--after-execute <datei> [--arguments <argumente>]] [--agreement <datei> --agreement-version <v>]
   quanedex-example export <feeds> <archiv.dar> --key <pfx> --password <pw> [--channel <kanal>]
   quanedex-example tool status <text> | reboot | fail <text>
-  quanedex-example check -- <installierte-anwendung> [download]";
+  quanedex-example check -- <installierte-anwendung> [download]
+  quanedex-example fetch <url> [--trust <grund>]";
 
         public static int Main(string[] args)
         {
@@ -48,6 +53,8 @@ namespace Quanedex.Example
                     case "check" when positional.Count is 2 or 3:
                         Check(positional[1], positional.ElementAtOrDefault(2) == "download");
                         return 0;
+                    case "fetch" when positional.Count == 2:
+                        return Fetch(positional[1], cli.GetOptionalValue("trust"));
                     default:
                         Console.Error.WriteLine(Usage);
                         return 1;
@@ -161,6 +168,31 @@ namespace Quanedex.Example
             };
             controller.Start();
             checkEnded.Wait();
+        }
+
+        /// <summary>
+        /// Downloads the URL through the proxy of the system and prints it. Certificates are checked
+        /// process-wide; with a reason given, every certificate is trusted for the download.
+        /// </summary>
+        private static int Fetch(string url, string? trustReason)
+        {
+            ServerCertificateValidation.InitializeServicePointManager();
+            using var trust = trustReason != null
+                ? ServerCertificateValidation.UseValidators(new TrustAllCertificateValidator(trustReason))
+                : null;
+            using var client = new WebClient { Proxy = HttpProxyConfiguration.CreateProvider().GetProxyConfiguration().CreateWebProxy() };
+            try
+            {
+                Console.Write(client.DownloadString(url));
+                return 0;
+            }
+            catch (WebException ex)
+            {
+                Console.Error.WriteLine(ex.Status == WebExceptionStatus.TrustFailure
+                    ? $"Fehler: Das Zertifikat von {url} wurde abgelehnt."
+                    : $"Fehler: Abruf von {url} fehlgeschlagen ({ex.Status})");
+                return 2;
+            }
         }
 
         /// <summary>

@@ -103,6 +103,36 @@ namespace Quanedex.Tests
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => task.AsTask());
         }
 
+        /// <summary>
+        /// The controller finds verctl only through /etc/quanedex-appmg.conf, which a process reads
+        /// once, so the check runs in a process of its own: the example program, which embeds the
+        /// controller as a host application does.
+        /// </summary>
+        [Fact]
+        public void EmbeddedUpdateCheckFindsNewerVersionThroughTheWorker()
+        {
+            const string configurationPath = "/etc/quanedex-appmg.conf";
+            using var demo = new InstalledDemo();
+            demo.Feed.Publish("1.1");
+            var previous = File.Exists(configurationPath) ? File.ReadAllText(configurationPath) : null;
+            File.WriteAllText(configurationPath, "Path_quanedex-verctl=" + demo.Installation.ExePath + "\n");
+            try
+            {
+                var result = VerctlInstallation.RunProgram(demo.Installation.Root,
+                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "quanedex-example.exe"), "check", "--", Path.Combine(demo.Installation.Root, "app"));
+
+                Assert.Contains("Status: 1 Update verfügbar", result.Output);
+                Assert.Contains("Updates verfügbar: ja", result.Output);
+            }
+            finally
+            {
+                if (previous == null)
+                    File.Delete(configurationPath);
+                else
+                    File.WriteAllText(configurationPath, previous);
+            }
+        }
+
         [Fact]
         public async Task WorkerEndsWithItsClientAndOpenRequestsFail()
         {
