@@ -64,9 +64,9 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
                     ThrowFirstError(response);
 
                     // Not installed yet: no current version.
-                    var installed = new HashSet<string>(response.Target.Where(x => x.CurrentVersion != null).Select(x => x.Application));
-                    installables.RemoveAll(x => installed.Contains(x.Name));
-                    var updateApps = InstalledApplicationModel.FromTargets(response.Target.Where(x => x.CurrentVersion != null));
+                    var installed = response.Target.Where(x => x.CurrentVersion != null).ToList();
+                    installables.RemoveAll(x => installed.Any(y => y.Application == x.Name));
+                    var updateApps = InstalledApplicationModel.FromTargets(installed);
                     var variants = DeploymentConfigurationExtension.GetExtension<DeploymentVariants>();
                     if (variants != null)
                     {
