@@ -53,6 +53,12 @@ namespace Quanedex.ApplicationManagement
                         // Ende der Schalter
                         if (arg.Length == 2)
                         {
+                            // A key still waiting is stored as a flag, as at the end.
+                            if (nextKey != string.Empty)
+                            {
+                                AddArg(nextKey, null);
+                            }
+
                             continueAsSwitch = false;
                             nextKey = string.Empty;
                             continue;

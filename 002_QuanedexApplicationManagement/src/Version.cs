@@ -60,15 +60,15 @@ public readonly partial struct Version : IEquatable<Version>, IComparable<Versio
 
     /// <summary>
     /// Patch is taken from System.Version.Build, because the two types name the third part
-    /// differently.
+    /// differently. A part that System.Version leaves unset (-1) becomes 0.
     /// </summary>
     public Version(System.Version version, VersionMetadata? prerelease = null, VersionMetadata? build = null)
-        : this(version.Major, version.Minor, version.Build, version.Revision, prerelease, build)
+        : this(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0), prerelease, build)
     {
     }
 
     public Version(System.Version version, string prerelease = null, string build = null)
-        : this(version.Major, version.Minor, version.Build, version.Revision, prerelease, build)
+        : this(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0), prerelease, build)
     {
     }
 

@@ -40,6 +40,31 @@ namespace Quanedex.Tests
         }
 
         [Fact]
+        public void CopyLeavesOneDefaultChannelInTheTarget()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "quanedex-copy-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var source = new TestFeed(Path.Combine(root, "source"), "http://127.0.0.1:9/");
+                source.Publish("1.0");
+                var target = new TestFeed(Path.Combine(root, "target"), "http://127.0.0.1:9/");
+                target.Publish("2.0", "beta");
+                target.Publish("1.0");
+                using var sourceAdministration = source.Open();
+                using var targetAdministration = target.Open();
+
+                sourceAdministration.Copy(targetAdministration, new FeedAdministrationVersionQueryString("*:*"), false);
+
+                Assert.Equal("stable", targetAdministration.DefaultChannelName);
+                targetAdministration.Validate();
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void VersionQueryRejectsMalformedText()
         {
             Assert.Throws<FormatException>(() => new FeedAdministrationVersionQueryString("stable"));

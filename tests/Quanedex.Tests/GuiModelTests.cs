@@ -34,6 +34,18 @@ namespace Quanedex.Tests
         }
 
         [Fact]
+        public void CloneKeepsCommandLineOptions()
+        {
+            var info = new InvocationInfo(new CliParser(new[] { "--update", "--skip-update-success", "--skip-unavailable", "--wait-pid", "42" }));
+
+            var clone = info.Clone();
+
+            Assert.True(clone.SkipUpdateSuccessPage);
+            Assert.True(clone.SkipUnavailableTargets);
+            Assert.Equal(42, clone.WaitPid);
+        }
+
+        [Fact]
         public void InstallRequestTakesFeedFromCommandLineAndFallsBackToOwnAuthority()
         {
             var info = new InvocationInfo(new CliParser(new[] { "--install", "--feed", "http://127.0.0.1:9/" }));

@@ -86,7 +86,9 @@ namespace Quanedex.Tests
         {
             using var demo = new InstalledDemo();
             demo.Feed.Publish("1.1");
-            demo.Server.BlobDelay = TimeSpan.FromSeconds(3);
+            // Longer than the http timeout: only the cancellation can end the request early.
+            demo.Server.BlobDelay = TimeSpan.FromSeconds(20);
+            var watch = new Stopwatch();
             using var connector = await StartWorkerAsync(demo.Installation);
             using var cts = new CancellationTokenSource();
 
@@ -96,11 +98,15 @@ namespace Quanedex.Tests
             }), cts.Token);
             task.PropertyChanged += (_, _) =>
             {
-                if (task.Status!.Operation == TaskStatusOperation.Download)
+                if (task.Status!.Operation == TaskStatusOperation.Download && !cts.IsCancellationRequested)
+                {
+                    watch.Start();
                     cts.Cancel();
+                }
             };
 
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => task.AsTask());
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), watch.Elapsed.ToString());
         }
 
         /// <summary>

@@ -41,5 +41,14 @@ namespace Quanedex.Tests
 
             Assert.Equal(Version.Parse("2.0+a"), Version.Parse("2.0.0+b"));
         }
+
+        [Fact]
+        public void FrameworkVersionWithUnsetPartsEqualsParsedVersion()
+        {
+            var version = new Version(new System.Version(1, 2), (string?)null);
+
+            Assert.Equal(Version.Parse("1.2"), version);
+            Assert.Equal("1.2", version.ToString());
+        }
     }
 }

@@ -47,7 +47,15 @@ namespace Quanedex.ApplicationManagement.Connector
                 verctlPath = finder.Path;
             }
             var connector = new VerctlConnectorProcess(origin, dataDirectory, verctlPath, elevate);
-            await connector.ConnectAsync();
+            try
+            {
+                await connector.ConnectAsync();
+            }
+            catch
+            {
+                connector.Dispose();
+                throw;
+            }
             return connector;
         }
 

@@ -19,11 +19,11 @@ namespace Quanedex.ApplicationManagement.Connector
 
         protected string PipeName => _client.PipeName;
 
-        protected override Task ConnectAsync()
+        protected override async Task ConnectAsync()
         {
             try
             {
-                return _client.WaitForConnection();
+                await _client.WaitForConnection();
             }
             catch
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Quanedex.ApplicationManagement.Ipc;
 
@@ -109,7 +110,9 @@ namespace Quanedex.ApplicationManagement.Connector
 
         protected override string EscapeArgument(string argument)
         {
-            return '\"' + argument + '\"';
+            // Backslashes before a quote or at the end are doubled and quotes escaped, so the
+            // argument arrives as it is.
+            return '\"' + Regex.Replace(Regex.Replace(argument, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + '\"';
         }
 
         #endregion

@@ -151,11 +151,16 @@ namespace Quanedex.ApplicationManagement.Feed
                 if (targetChannel == null)
                 {
                     target.AddChannel(channel, sourceChannel.Default, sourceChannel.Metadata);
+                    target.Feed.Channels.First(x => x.Name == channel).MigrateToChannel = sourceChannel.MigrateToChannel;
+                    target.SaveFeed();
                     Log($"Kanal {channel} kopiert");
                 }
                 else
                 {
                     targetChannel.MigrateToChannel = sourceChannel.MigrateToChannel;
+                    // As in AddChannel, there is at most one default channel.
+                    if (sourceChannel.Default)
+                        target.Feed.Channels.ForEach(x => x.Default = false);
                     targetChannel.Default = sourceChannel.Default;
                     targetChannel.Metadata = GetMetadata(sourceChannel.Metadata)?.ToList();
                     target.SaveFeed();

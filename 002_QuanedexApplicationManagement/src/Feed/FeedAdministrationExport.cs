@@ -16,7 +16,7 @@ namespace Quanedex.ApplicationManagement.Feed
         public FeedAdministrationExport(RSA key)
         {
             _key = key;
-            _exportPath = Path.Combine(Path.GetTempPath(), $"quanedex-feedexport-{DateTime.Now:yyyyMMddHHmmss}");
+            _exportPath = Path.Combine(Path.GetTempPath(), $"quanedex-feedexport-{DateTime.Now:yyyyMMddHHmmss}-{Guid.NewGuid():N}");
             Directory.CreateDirectory(_exportPath);
         }
 

@@ -16,7 +16,16 @@ namespace Quanedex.ApplicationManagement.Feed
 			_keyProvider = keyProvider;
 			_path = path;
 			_feedName = feedName;
-			_archive = new ZipArchive(File.OpenRead(path), ZipArchiveMode.Read);
+			var stream = File.OpenRead(path);
+			try
+			{
+				_archive = new ZipArchive(stream, ZipArchiveMode.Read);
+			}
+			catch
+			{
+				stream.Dispose();
+				throw;
+			}
 
 			var chanList = _archive.Entries.Where(x => x.FullName.StartsWith(feedName + "/channel/") && x.Name.EndsWith(".xml")).ToList();
 			if (chanList.Count == 1)

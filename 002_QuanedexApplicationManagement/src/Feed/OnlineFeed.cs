@@ -60,25 +60,25 @@ namespace Quanedex.ApplicationManagement.Feed
 
         public async Task<FeedType> LoadFeedAsync(CancellationToken ct = default)
         {
-            using Stream stream = await GetStreamAsync("feed.xml", ErrorCode.FeedEmpty);
+            using Stream stream = await GetStreamAsync("feed.xml", ErrorCode.FeedEmpty, ct);
             return FeedSerializer.DeserializeFeedType(stream, _keyProvider);
         }
 
         public async Task<ChannelContentType> LoadChannelAsync(string channelName, CancellationToken ct = default)
         {
-            using Stream stream = await GetStreamAsync(FeedNames.GetChannelName(channelName), ErrorCode.FeedChannelNotFound);
+            using Stream stream = await GetStreamAsync(FeedNames.GetChannelName(channelName), ErrorCode.FeedChannelNotFound, ct);
             return FeedSerializer.DeserializeChannelContentType(stream, _keyProvider);
         }
 
         public async Task<VersionContentType> LoadVersionAsync(string version, CancellationToken ct = default)
         {
-            using Stream stream = await GetStreamAsync(FeedNames.GetVersionName(version), ErrorCode.FeedVersionNotFound);
+            using Stream stream = await GetStreamAsync(FeedNames.GetVersionName(version), ErrorCode.FeedVersionNotFound, ct);
             return FeedSerializer.DeserializeVersionContentType(stream, _keyProvider);
         }
 
         public async Task<Stream> OpenDataBlobStreamAsync(string contentHash, CancellationToken ct = default)
         {
-            Stream source = await GetStreamAsync(FeedNames.GetBlobName(contentHash), ErrorCode.FeedBlobNotFound);
+            Stream source = await GetStreamAsync(FeedNames.GetBlobName(contentHash), ErrorCode.FeedBlobNotFound, ct);
             return BlobStream.OpenRead(source);
         }
 
@@ -87,14 +87,15 @@ namespace Quanedex.ApplicationManagement.Feed
             _httpClient.Dispose();
         }
 
-        private async Task<Stream> GetStreamAsync(string requestUri, ErrorCode notFoundErrorCode)
+        private async Task<Stream> GetStreamAsync(string requestUri, ErrorCode notFoundErrorCode, CancellationToken ct)
         {
             HttpResponseMessage httpResponse;
             try
             {
-                httpResponse = await _httpClient.GetAsync(requestUri);
+                httpResponse = await _httpClient.GetAsync(requestUri, ct);
             }
-            catch (Exception ex)
+            // The caller's cancellation stays a cancellation, not a timeout.
+            catch (Exception ex) when (!ct.IsCancellationRequested)
             {
                 string msg = ex.Message;
                 Exception innerException = ex.InnerException ?? ex;

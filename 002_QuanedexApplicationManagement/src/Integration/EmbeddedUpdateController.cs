@@ -442,6 +442,10 @@ namespace Quanedex.ApplicationManagement.Integration
                 // thread, not the caller's.
                 process.EnableRaisingEvents = true;
             }
+            else
+            {
+                process.Dispose();
+            }
 
             // default leaves Message null; callers should read errorMessage only when false is
             // returned.
@@ -593,9 +597,11 @@ namespace Quanedex.ApplicationManagement.Integration
         public void Dispose()
         {
             // Only signals cancellation; the loop is not awaited before the source is disposed, and
-            // the still running loop task is not disposed.
+            // a still running loop task cannot be disposed.
             _cts.Cancel();
             _cts.Dispose();
+            if (_currentTask?.IsCompleted == true)
+                _currentTask.Dispose();
         }
 
         #region INotifyPropertyChanged

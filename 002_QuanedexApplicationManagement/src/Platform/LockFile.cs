@@ -35,7 +35,7 @@ namespace Quanedex.ApplicationManagement.Platform
                 {
                     _lockFileStream = File.Open(path, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
                 }
-                catch (IOException e)
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
                 {
                     // Undoes the registration so that a later attempt on the same path can try
                     // again.

@@ -40,7 +40,11 @@ namespace Quanedex.ApplicationManagement.WPF
             }
 
             CancellationTokenSource.Dispose();
-            Task.Dispose();
+            // A task that has not ended cannot be disposed.
+            if (Task.IsCompleted)
+            {
+                Task.Dispose();
+            }
         }
     }
 }

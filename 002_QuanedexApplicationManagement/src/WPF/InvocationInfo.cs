@@ -112,11 +112,14 @@ public class InvocationInfo : IDisposable
         {
             Mode = Mode,
             SkipUpdateWelcomePage = SkipUpdateWelcomePage,
+            SkipUpdateSuccessPage = SkipUpdateSuccessPage,
+            SkipUnavailableTargets = SkipUnavailableTargets,
             NoAutoElevate = NoAutoElevate,
             Targets = Targets?.ToArray(),
             OverrideFeedUrl = OverrideFeedUrl,
             RelaunchApplicationPath = RelaunchApplicationPath,
             BackToLoading = BackToLoading,
+            WaitPid = WaitPid,
         };
     }
 

@@ -27,7 +27,10 @@ namespace Quanedex.Net
 
 		public static IHttpProxyConfigurationProvider CreateProvider()
 		{
-			return new WindowsProxyConfigurationProvider();
+			// Außerhalb von Windows aus den Umgebungsvariablen
+			return Environment.OSVersion.Platform == PlatformID.Win32NT
+				? new WindowsProxyConfigurationProvider()
+				: new UnixProxyConfigurationProvider();
 		}
 		
 		/// <summary>

@@ -122,6 +122,12 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
 
         public bool CanClose()
         {
+            // Once the work is done there is nothing left to cancel.
+            if (!Working)
+            {
+                return true;
+            }
+
             Cancel(true);
             return false;
         }
