@@ -164,8 +164,10 @@ namespace Quanedex.Tests
             Assert.Equal(0, declined.ExitCode);
             Assert.Contains("Standardantwort: N", declined.Output);
             Assert.True(File.Exists(demo.AppPath("versionInfo.xml")));
+            // An empty folder the application made, and the switch given before --.
+            Directory.CreateDirectory(demo.AppPath("logs"));
 
-            Assert.Equal(0, demo.Installation.RunInstalled("uninstall", TestFeed.Name, "-y").ExitCode);
+            Assert.Equal(0, demo.Installation.Run("uninstall", "--target-config", "./targets.xml", "--data", "data", "-y", "--", TestFeed.Name).ExitCode);
 
             Assert.False(Directory.Exists(demo.AppPath()));
             Assert.DoesNotContain("<Target ", File.ReadAllText(demo.Installation.TargetsPath));
@@ -185,6 +187,24 @@ namespace Quanedex.Tests
             Assert.Equal("Version 1.0", demo.Readme);
             Assert.False(File.Exists(demo.AppPath("quanedex-example.exe")));
             Assert.Empty(Directory.GetFiles(demo.AppPath(), "*dalnevik_tmp*"));
+        }
+
+        [Fact]
+        public void FailingToolRollsBackInstallWithNestedFolders()
+        {
+            using var demo = new InstalledDemo(install: false);
+            demo.Feed.Publish("2.0", configure: version => version.AddAfterExecute(
+                new Quanedex.ApplicationManagement.CommandType("quanedex-example.exe", "tool fail Abbruch")), addFiles: source =>
+            {
+                TestFeed.AddExampleTool(source);
+                Directory.CreateDirectory(Path.Combine(source, "lib", "de"));
+                File.WriteAllText(Path.Combine(source, "lib", "de", "texte.txt"), "Texte");
+            });
+
+            var result = demo.Installation.RunInstalled("install", TestFeed.Name, "--feed", demo.Server.Url, "--key", "cert.pem", "--path", "app");
+
+            Assert.Contains("Fehler 6: Abbruch", result.Error);
+            Assert.False(Directory.Exists(demo.AppPath()));
         }
 
         [Fact]

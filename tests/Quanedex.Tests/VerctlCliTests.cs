@@ -56,6 +56,13 @@ namespace Quanedex.Tests
 
             Assert.DoesNotContain("<Target ", File.ReadAllText(installation.TargetsPath));
             Assert.Equal("", installation.Run("list", "--target-config", "./targets.xml").Output);
+
+            // The folder of targets.xml itself is stored as ".", and removed from elsewhere too.
+            installation.CreateApplicationFolder(".", "self");
+            installation.Run("add", ".", "--target-config", "./targets.xml");
+            Assert.Equal(0, VerctlInstallation.RunProgram(Path.Combine(installation.Root, "app"), installation.ExePath,
+                "remove", "..", "--target-config", "../targets.xml").ExitCode);
+            Assert.DoesNotContain("<Target ", File.ReadAllText(installation.TargetsPath));
         }
 
         [Fact]

@@ -16,6 +16,7 @@ namespace Quanedex.ApplicationManagement
 		private readonly Stream _innerStream;
 		private readonly byte[]? _signature;
 		private readonly SHA256 _sha = SHA256.Create();
+		private bool _hashFinalized;
 		
 		public BlobReadStream(Stream innerStream, byte[]? signature)
 		{
@@ -51,9 +52,11 @@ namespace Quanedex.ApplicationManagement
 			{
 				_sha.TransformBlock(buffer, offset, bytesRead, null, 0);
 			}
-			else
+			else if (!_hashFinalized)
 			{
+				// A further read at the end must not finalize again over nothing.
 				_sha.TransformFinalBlock(Empty, 0, 0);
+				_hashFinalized = true;
 			}
 
 			return bytesRead;

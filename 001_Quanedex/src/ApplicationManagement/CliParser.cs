@@ -33,6 +33,7 @@ namespace Quanedex.ApplicationManagement
                     {
                         if (cur.Length == 2)
                         {
+                            if (lastKey != string.Empty) AddArg(lastKey, null);
                             prefixedArgs = false;
                             lastKey = string.Empty;
                             continue;

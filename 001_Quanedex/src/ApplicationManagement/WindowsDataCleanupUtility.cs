@@ -10,7 +10,7 @@ namespace Quanedex.ApplicationManagement
 
         public static void Install(InvocationInfo info)
         {
-            var key = Registry.LocalMachine.OpenSubKey(KeyName, true) ?? Registry.LocalMachine.CreateSubKey(KeyName);
+            using var key = Registry.LocalMachine.OpenSubKey(KeyName, true) ?? Registry.LocalMachine.CreateSubKey(KeyName);
 
             key.SetValue("", "{C0E13E61-0CC6-11d1-BBB6-0060978B2AE6}");
             key.SetValue("Display", "QUANEDEX Installationsdateien");
@@ -27,7 +27,7 @@ namespace Quanedex.ApplicationManagement
 
         public static void Uninstall()
         {
-            Registry.LocalMachine.DeleteSubKey(KeyName);
+            Registry.LocalMachine.DeleteSubKey(KeyName, false);
         }
     }
 }

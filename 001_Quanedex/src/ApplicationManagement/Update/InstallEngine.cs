@@ -30,10 +30,10 @@ namespace Quanedex.ApplicationManagement.Update
                 Directory.CreateDirectory(dirName);
 
             Logger.Log("Installation von " + absolutePath);
+            // Recorded before writing, so that a rollback also removes a partly written file.
+            _installedPaths.Add(absolutePath);
             using (var writer = File.Create(absolutePath))
                 await dataStream.CopyToAsync(writer, 8192, ct);
-
-            _installedPaths.Add(absolutePath);
         }
 
         public override void Delete(string path)

@@ -103,8 +103,9 @@ namespace Quanedex.ApplicationManagement.Update
                 VerctlManagedMarker.Unmark(rootPath);
             }
 
+            // Without files, only empty folders can be left below the root.
             if (!Directory.EnumerateFiles(rootPath, "*", SearchOption.AllDirectories).Any())
-                Directory.Delete(rootPath);
+                Directory.Delete(rootPath, true);
         }
 
         private void RemoveInstalledFiles(IReadOnlyCollection<Configuration.InstalledFileType> files)

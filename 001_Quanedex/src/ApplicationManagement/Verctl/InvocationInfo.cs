@@ -202,7 +202,9 @@ namespace Quanedex.ApplicationManagement.Verctl
                 return false;
 
             var fsHelper = PlatformDependent.Get().GetFileSystemHelper();
-            TargetConfiguration.Targets?.RemoveAll(x => fsHelper.PathsEqual(x.Path, rootPath));
+            // AddAvailableApplication stores the folder of the target configuration as ".".
+            var srcDir = Path.GetDirectoryName(_targetConfigurationPath);
+            TargetConfiguration.Targets?.RemoveAll(x => fsHelper.PathsEqual(x.Path == "." ? srcDir : x.Path, rootPath));
 
             return SaveTargetConfiguration();
         }

@@ -273,11 +273,11 @@ namespace Quanedex.ApplicationManagement.Verctl
                      if (!InstallationTargetPathCheck.IsInstallationTargetPathEmpty(target.TargetPath, target.Application))
                          throw new ApplicationManagementException(ErrorCode.TargetNotEmpty,
                              "Zielverzeichnis \"" + target.TargetPath + "\" nicht leer");
-
-                     if (!string.IsNullOrEmpty(target.LocalName) && !PathUtils.IsValidFileName(target.LocalName))
-                         throw new ApplicationManagementException(ErrorCode.InvalidOperation,
-                             "Lokaler Name enthält unzulässige Zeichen");
                  }
+
+                 if (!string.IsNullOrEmpty(target.LocalName) && !PathUtils.IsValidFileName(target.LocalName))
+                     throw new ApplicationManagementException(ErrorCode.InvalidOperation,
+                         "Lokaler Name enthält unzulässige Zeichen");
              }
              return new VerctlTask(progress => RequestAsync(request, progress, ct));
          }
