@@ -75,19 +75,19 @@ namespace Quanedex.ApplicationManagement.Platform
                 if (name.StartsWith("Proxy"))
                 {
                     // Proxy-Einstellungen sind auch als benutzerabhängige Optionen vorgesehen
-                    var value = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Quanedex\ApplicationManagement")
-                        ?.GetValue(name)?.ToString();
+                    using var userKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Quanedex\ApplicationManagement");
+                    var value = userKey?.GetValue(name)?.ToString();
                     if (value == null)
                     {
-                        value = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quanedex\ApplicationManagement")
-                            ?.GetValue(name)?.ToString();
+                        using var machineKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quanedex\ApplicationManagement");
+                        value = machineKey?.GetValue(name)?.ToString();
                     }
 
                     return value;
                 }
 
-                return Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quanedex\ApplicationManagement")
-                    ?.GetValue(name)?.ToString();
+                using var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quanedex\ApplicationManagement");
+                return key?.GetValue(name)?.ToString();
             }
             
             private static string GetStaticUserProfilesDirectory()
@@ -127,11 +127,13 @@ namespace Quanedex.ApplicationManagement.Platform
             {
                 // Special = FALSE leaves out system and service profiles. The query runs only when
                 // the sequence is enumerated, and entries with an empty SID or path are dropped.
-                var profileQuery =
+                using var profileQuery =
                     new System.Management.ManagementObjectSearcher(
                         "SELECT LocalPath, SID FROM Win32_UserProfile WHERE Special = FALSE AND SID IS NOT NULL AND LocalPath IS NOT NULL");
-                foreach (var profile in profileQuery.Get())
+                using var profiles = profileQuery.Get();
+                foreach (var profile in profiles)
                 {
+                    using var profileObject = profile;
                     if (profile != null)
                     {
                         var sid = profile["SID"]?.ToString();
@@ -348,7 +350,7 @@ namespace Quanedex.ApplicationManagement.Platform
 
                 var childName = System.IO.Path.GetFileName(path);
 
-                var parentKey = RegistryUtil.OpenKeyNamed(parentName, true);
+                using var parentKey = RegistryUtil.OpenKeyNamed(parentName, true);
                 // A missing parent means there is nothing to delete, so the method returns
                 // quietly.
                 if (parentKey == null)
