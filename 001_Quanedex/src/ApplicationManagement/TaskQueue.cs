@@ -41,11 +41,11 @@ namespace Quanedex.ApplicationManagement
 
         private static Task LinkTcs(Task task, TaskCompletionSource<object> tcs)
         {
-            task.ContinueWith(_ =>
+            task.ContinueWith(completed =>
             {
-                if (_.Status == System.Threading.Tasks.TaskStatus.RanToCompletion) tcs.TrySetResult(null);
-                else if (_.IsCanceled) tcs.TrySetCanceled();
-                else tcs.TrySetException(_.Exception ?? new Exception("Es wurde ein Exception-Objekt erwartet"));
+                if (completed.Status == System.Threading.Tasks.TaskStatus.RanToCompletion) tcs.TrySetResult(null);
+                else if (completed.IsCanceled) tcs.TrySetCanceled();
+                else tcs.TrySetException(completed.Exception ?? new Exception("Es wurde ein Exception-Objekt erwartet"));
             });
             return task;
         }

@@ -182,10 +182,10 @@ namespace Quanedex.ApplicationManagement.Update
             if (installedVersionInfo.InstalledFiles != null)
             {
                 var itemList = new List<InstalledFileType>(installedVersionInfo.InstalledFiles);
-                var progressReporter = 0;
+                var checkedFiles = 0;
                 foreach (var itm in itemList)
                 {
-                    Progress?.Report(new TaskStatus(TaskStatusOperation.Installation, _application.RootPath, (int)((float)progressReporter++ / itemList.Count * 100), null, null, null, "Dateien überprüfen"));
+                    Progress?.Report(new TaskStatus(TaskStatusOperation.Installation, _application.RootPath, (int)((float)checkedFiles++ / itemList.Count * 100), null, null, null, "Dateien überprüfen"));
 
                     var fullPath = Path.Combine(_application.RootPath, itm.Path);
                     if (!File.Exists(fullPath))
@@ -460,11 +460,11 @@ namespace Quanedex.ApplicationManagement.Update
                 {
                     throw;
                 }
-                catch (Exception original_exception)
+                catch (Exception originalException)
                 {
-                    exceptions.Add(original_exception);
+                    exceptions.Add(originalException);
 
-                    var exception = ExceptionUtils.UnwrapAggregateException(original_exception);
+                    var exception = ExceptionUtils.UnwrapAggregateException(originalException);
                     Logger.Log("Feed " + feedUrl + " nicht erreichbar: [" + exception.GetType().Name + "] " + exception.Message);
 
                     //If erroneous: Add to list of broken URLs

@@ -229,7 +229,7 @@ namespace Quanedex.ApplicationManagement.Verctl
                     Environment.Exit(0);
                 }
 
-                void EndParentOnError(object? sender, EventArgs e)
+                void EndOnParentExited(object? sender, EventArgs e)
                 {
                     Logger.Log($"Übergeordneter Prozess {parentPidInt} hat sich beendet");
                     End().Wait();
@@ -237,7 +237,7 @@ namespace Quanedex.ApplicationManagement.Verctl
 
                 try
                 {
-                    parentProcess.Exited += EndParentOnError;
+                    parentProcess.Exited += EndOnParentExited;
                     Logger.Log($"Übergeordneter Prozess {parentPidInt} wird überwacht");
                     parentProcess.EnableRaisingEvents = true;
 

@@ -296,12 +296,12 @@ namespace Quanedex.ApplicationManagement.Verctl
                      // Ensures proper merging of existing and new feed URLs and auth data
                      preExistingApplication.Configuration.FeedUrls = t.FeedUrls;
                      preExistingApplication.Configuration.ValidAuthorities = t.ValidAuthorities;
-                     return new {Target = t, Application = preExistingApplication, AlreadyExists = false};
+                     return new {Target = t, Application = preExistingApplication, IsNewInstallation = false};
                  }
                  else
                  {
                      // No previous application exists
-                     return new {Target = t, Application = CreateApplicationFromInstallRequest(t), AlreadyExists = true};
+                     return new {Target = t, Application = CreateApplicationFromInstallRequest(t), IsNewInstallation = true};
                  }
              }).ToList();
              var downloadQueue = new TaskQueue();
@@ -330,13 +330,13 @@ namespace Quanedex.ApplicationManagement.Verctl
                                  "Keine installierbare Version gefunden");
                          targetVersion = newestVersion.Version!;
                      }
-                     if (!target.AlreadyExists && targetVersion == target.Application.VersionInfo?.CurrentVersion)
+                     if (!target.IsNewInstallation && targetVersion == target.Application.VersionInfo?.CurrentVersion)
                      {
                          Logger.Log($"Kein Update für {target.Target.Application} nötig, Version ist bereits bei {targetVersion}");
                          continue;
                      }
                      progress.Report(new TaskStatus(TaskStatusOperation.Initialization, target.Application.RootPath, description: $"Warten auf Download"));
-                     var parameters = target.AlreadyExists || target.Application.VersionInfo == null ?
+                     var parameters = target.IsNewInstallation || target.Application.VersionInfo == null ?
                          DownloadInstallParameters.ForInstall(target.Target.LocalName, target.Target.OverrideChannel, targetVersion, flags) :
                          DownloadInstallParameters.ForUpdate(target.Application.VersionInfo, targetVersion, flags);
                      var downloadTask = downloadQueue.Enqueue(async () =>
