@@ -330,7 +330,7 @@ namespace Quanedex.ApplicationManagement.Update
             foreach (var deletePath in resolver.EnumerateDeletedFiles())
                 engine.Delete(deletePath);
             
-            _application.ReloadConfigurationFromRootPath(); //we may have updated a ConfigurationType.json file, so reload it
+            _application.ReloadConfigurationFromRootPath(); //we may have updated appInfo.xml, so reload it
             
             if (versionContent.Launchers != null)
             {
@@ -531,7 +531,7 @@ namespace Quanedex.ApplicationManagement.Update
             using (var downloadProgress = new DownloadProgress((downloaded, bps) =>
                 {
                     Progress?.Report(new TaskStatus(TaskStatusOperation.Download, _application.RootPath,
-                        (int)((float)(downloaded) / totalDownloadSize * 100), totalDownloadSize, downloaded, bps, loadStatusText));
+                        (int)((float)downloaded / totalDownloadSize * 100), totalDownloadSize, downloaded, bps, loadStatusText));
                 }))
             {
                 foreach (var requiredBlob in requiredBlobs)

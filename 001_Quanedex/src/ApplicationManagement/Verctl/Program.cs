@@ -277,8 +277,7 @@ Weitere Informationen über die Benutzung dieses Programms finden Sie in unserem
             catch (Exception ex)
             {
                 Logger.Log(ex, "Programmfehler");
-                var aggregateException = ApplicationManagementException.Unwrap(ex);
-                var appmgExceptions = aggregateException.ToList();
+                var appmgExceptions = ApplicationManagementException.Unwrap(ex).ToList();
                 if (appmgExceptions.Count > 0)
                 {
                     foreach (var exception in appmgExceptions)
@@ -339,7 +338,7 @@ Weitere Informationen über die Benutzung dieses Programms finden Sie in unserem
                     // --agree wurde angegeben, Löse das "verpflichtend erforderliche" Dokument nun ein
                     await connector.GetInterface().RequestAsync(new AcceptLegalAgreementRequestType
                     {
-                        LegalAgreements = updates.RequiredLegalAgreements.Select((x => new LegalAgreementType(x.Id, x.Version))).ToList()
+                        LegalAgreements = updates.RequiredLegalAgreements.Select(x => new LegalAgreementType(x.Id, x.Version)).ToList()
                     });
                 }
                 foreach (var update in updates.Target)

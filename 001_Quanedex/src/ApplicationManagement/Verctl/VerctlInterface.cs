@@ -196,7 +196,7 @@ namespace Quanedex.ApplicationManagement.Verctl
                      // Only perform cleanup after installations, not after just downloads.
                      if (request.Target.All(x => x.Operation != UpdateOperationType.DownloadOnly))
                      {
-                         progress.Report(new TaskStatus(TaskStatusOperation.Initialization, description: $"Aufräumen nach Aktualisierung"));
+                         progress.Report(new TaskStatus(TaskStatusOperation.Initialization, description: "Aufräumen nach Aktualisierung"));
                          foreach (var blobRepository in blobRepositories)
                              blobRepository.Delete();
                      }
@@ -233,7 +233,7 @@ namespace Quanedex.ApplicationManagement.Verctl
                          "Keine installierbare Version gefunden");
                  targetVersion = newestVersion.Version!;
              }
-             progress.Report(new TaskStatus(TaskStatusOperation.Initialization, application.RootPath, description: $"Warten auf Download"));
+             progress.Report(new TaskStatus(TaskStatusOperation.Initialization, application.RootPath, description: "Warten auf Download"));
              var parameters = DownloadInstallParameters.ForUpdate(application.VersionInfo, targetVersion, flags);
              Task? downloadTask = null;
              if (target.Operation == UpdateOperationType.DownloadOnly || target.Operation == UpdateOperationType.DownloadAndInstall)
@@ -242,7 +242,7 @@ namespace Quanedex.ApplicationManagement.Verctl
                  {
                      await controller.DownloadVersionAsync(parameters, ct);
                      if (target.Operation == UpdateOperationType.DownloadAndInstall)
-                         progress.Report(new TaskStatus(TaskStatusOperation.Initialization, application.RootPath, description: $"Warten auf Installation"));
+                         progress.Report(new TaskStatus(TaskStatusOperation.Initialization, application.RootPath, description: "Warten auf Installation"));
                  });
              }
              if (target.Operation == UpdateOperationType.DownloadAndInstall)
@@ -335,14 +335,14 @@ namespace Quanedex.ApplicationManagement.Verctl
                          Logger.Log($"Kein Update für {target.Target.Application} nötig, Version ist bereits bei {targetVersion}");
                          continue;
                      }
-                     progress.Report(new TaskStatus(TaskStatusOperation.Initialization, target.Application.RootPath, description: $"Warten auf Download"));
+                     progress.Report(new TaskStatus(TaskStatusOperation.Initialization, target.Application.RootPath, description: "Warten auf Download"));
                      var parameters = target.IsNewInstallation || target.Application.VersionInfo == null ?
                          DownloadInstallParameters.ForInstall(target.Target.LocalName, target.Target.OverrideChannel, targetVersion, flags) :
                          DownloadInstallParameters.ForUpdate(target.Application.VersionInfo, targetVersion, flags);
                      var downloadTask = downloadQueue.Enqueue(async () =>
                      {
                          await controller.DownloadVersionAsync(parameters, ct);
-                         progress.Report(new TaskStatus(TaskStatusOperation.Initialization, target.Application.RootPath, description: $"Warten auf Installation"));
+                         progress.Report(new TaskStatus(TaskStatusOperation.Initialization, target.Application.RootPath, description: "Warten auf Installation"));
                      });
                      installQueue.Enqueue(downloadTask, async () =>
                      {
@@ -354,7 +354,7 @@ namespace Quanedex.ApplicationManagement.Verctl
                      await Task.WhenAll(downloadQueue.Run(ct), installQueue.Run(ct));
                      if (!_info.DontDeleteLocalBlobs)
                      {
-                         progress.Report(new TaskStatus(TaskStatusOperation.Initialization, description: $"Aufräumen nach Installation"));
+                         progress.Report(new TaskStatus(TaskStatusOperation.Initialization, description: "Aufräumen nach Installation"));
                          foreach (var blobRepository in blobRepositories)
                              blobRepository.Delete();
                      }
@@ -417,7 +417,7 @@ namespace Quanedex.ApplicationManagement.Verctl
                          await controller.RepairVersionAsync(targetVersion, flags, ct);
                          if (!_info.DontDeleteLocalBlobs)
                          {
-                             progress.Report(new TaskStatus(TaskStatusOperation.Initialization, description: $"Aufräumen nach Reparatur"));
+                             progress.Report(new TaskStatus(TaskStatusOperation.Initialization, description: "Aufräumen nach Reparatur"));
                              blobRepository.Delete();
                          }
                          resultFlags.Apply(controller.ResultFlags);
@@ -512,12 +512,11 @@ namespace Quanedex.ApplicationManagement.Verctl
 
          private static Application CreateApplicationFromInstallRequest(InstallRequestTargetType target)
          {
-             var c = new ApplicationType(
+             return new Application(target.TargetPath, new ApplicationType(
                  target.Application,
                  null,
                  target.FeedUrls,
-                 target.ValidAuthorities);
-             return new Application(target.TargetPath, c);
+                 target.ValidAuthorities));
          }
     }
 }
