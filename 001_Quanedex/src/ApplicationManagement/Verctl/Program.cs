@@ -655,14 +655,14 @@ Weitere Informationen über die Benutzung dieses Programms finden Sie in unserem
             }
 
             var serviceInstalled =
-                ServiceController.GetServices().Any(x => x.ServiceName == "QuanedexApplicationManagement");
+                ServiceController.GetServices().Any(x => x.ServiceName == VerctlConnector.ServiceName);
             var installService = !serviceInstalled && autoElevate;
             var uninstallService = serviceInstalled && !autoElevate;
             if (installService)
             {
                 Logger.Log("Auto-Elevation-Dienst wird installiert");
                 ServiceInstallHelper.Install();
-                ServiceAccessRightsHelper.SetAccessRights("QuanedexApplicationManagement");
+                ServiceAccessRightsHelper.SetAccessRights(VerctlConnector.ServiceName);
             }
             else if (uninstallService)
             {

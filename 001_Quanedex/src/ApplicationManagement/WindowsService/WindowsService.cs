@@ -5,6 +5,7 @@ using System.Configuration.Install;
 using System.Reflection;
 using System.ServiceProcess;
 using System.Text;
+using Quanedex.ApplicationManagement.Connector;
 
 namespace Quanedex.ApplicationManagement.WindowsService
 {
@@ -14,7 +15,7 @@ namespace Quanedex.ApplicationManagement.WindowsService
 
         public Service()
         {
-            ServiceName = "QuanedexApplicationManagement";
+            ServiceName = VerctlConnector.ServiceName;
         }
 
         protected override void OnStart(string[] args)
@@ -86,7 +87,7 @@ namespace Quanedex.ApplicationManagement.WindowsService
         {
             DisplayName = "QUANEDEX Programmverwaltung";
             Description = "Aktualisierung von QUANEDEX-Software";
-            ServiceName = "QuanedexApplicationManagement";
+            ServiceName = VerctlConnector.ServiceName;
             StartType = ServiceStartMode.Manual;
         }
     }
