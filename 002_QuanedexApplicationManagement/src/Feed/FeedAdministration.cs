@@ -47,7 +47,7 @@ namespace Quanedex.ApplicationManagement.Feed
             else
             {
                 rootPath = path;
-                feedPath = Path.Combine(rootPath, "feed.xml");
+                feedPath = Path.Combine(rootPath, FeedNames.Feed);
             }
 
             using (FileStream stream = File.OpenRead(feedPath))
@@ -334,10 +334,10 @@ namespace Quanedex.ApplicationManagement.Feed
         /// </summary>
         public void Validate()
         {
-            int cnt = Feed.Channels.Count(x => x.Default);
-            if (cnt == 0)
+            int defaultChannelCount = Feed.Channels.Count(x => x.Default);
+            if (defaultChannelCount == 0)
                 throw new Exception("Es gibt keinen Standardkanal");
-            if (cnt > 1)
+            if (defaultChannelCount > 1)
                 throw new Exception("Es gibt mehrere Standardkanäle");
 
             foreach (ChannelInfoType ci in Feed.Channels)
@@ -458,7 +458,7 @@ namespace Quanedex.ApplicationManagement.Feed
             }
 
             // Überflüssige Kanal-Dateien löschen
-            string channelPath = Path.Combine(_rootPath, "channel");
+            string channelPath = Path.Combine(_rootPath, FeedNames.ChannelDirectory);
             if (Directory.Exists(channelPath))
             {
                 foreach (string currentFile in Directory.EnumerateFiles(channelPath, "*.xml", SearchOption.TopDirectoryOnly))
@@ -477,7 +477,7 @@ namespace Quanedex.ApplicationManagement.Feed
 
             // Überflüssige Versions-Dateien löschen
             HashSet<string> allVersions = new HashSet<string>(allChannelVersions.Select(x => x.Version));
-            string versionPath = Path.Combine(_rootPath, "version");
+            string versionPath = Path.Combine(_rootPath, FeedNames.VersionDirectory);
             if (Directory.Exists(versionPath))
             {
                 foreach (string currentFile in Directory.EnumerateFiles(versionPath, "*.xml", SearchOption.TopDirectoryOnly))
@@ -495,7 +495,7 @@ namespace Quanedex.ApplicationManagement.Feed
                 allBlobs.Add(hash);
 
             // Überflüssige Blobs löschen
-            string blobPath = Path.Combine(_rootPath, "blob");
+            string blobPath = Path.Combine(_rootPath, FeedNames.BlobDirectory);
             if (Directory.Exists(blobPath))
             {
                 foreach (string currentFile in Directory.EnumerateFiles(blobPath, "*.bin", SearchOption.AllDirectories))
@@ -538,8 +538,8 @@ namespace Quanedex.ApplicationManagement.Feed
         {
             switch (input)
             {
-                case System.Collections.IEnumerable abmd: return abmd.Cast<MetadataType>();
-                case MetadataType abmdt: return new[] { abmdt };
+                case System.Collections.IEnumerable items: return items.Cast<MetadataType>();
+                case MetadataType item: return new[] { item };
                 case null: return null;
                 default: throw new InvalidOperationException("Ungültiger Metadaten-Typ");
             }
@@ -582,7 +582,7 @@ namespace Quanedex.ApplicationManagement.Feed
 
         private void SaveFeed()
         {
-            using (FileStream output = File.Create(Path.Combine(_rootPath, "feed.xml")))
+            using (FileStream output = File.Create(Path.Combine(_rootPath, FeedNames.Feed)))
                 FeedSerializer.Serialize(output, _key, Feed);
         }
 
@@ -604,8 +604,8 @@ namespace Quanedex.ApplicationManagement.Feed
 
         private ChannelContentType LoadChannelContent(string channelName, bool createChannel)
         {
-            string channelContent = Path.Combine(_rootPath, FeedNames.GetChannelName(channelName));
-            if (!File.Exists(channelContent))
+            string channelPath = Path.Combine(_rootPath, FeedNames.GetChannelName(channelName));
+            if (!File.Exists(channelPath))
             {
                 if (!createChannel)
                     throw new InvalidOperationException("Kanal " + channelName + " nicht gefunden");
@@ -613,7 +613,7 @@ namespace Quanedex.ApplicationManagement.Feed
                 AddChannel(channelName, Feed.Channels.Count == 0);
             }
 
-            using (FileStream fs = File.OpenRead(channelContent))
+            using (FileStream fs = File.OpenRead(channelPath))
                 return FeedSerializer.DeserializeChannelContentType(fs, keys: null);
         }
         #endregion
@@ -688,15 +688,15 @@ namespace Quanedex.ApplicationManagement.Feed
                 if (version._version.Launchers != null)
                 {
                     _version.Launchers ??= new List<LauncherType>();
-                    foreach (var cmd in version._version.Launchers)
-                        _version.Launchers.Add(cmd);
+                    foreach (var launcher in version._version.Launchers)
+                        _version.Launchers.Add(launcher);
                 }
 
                 if (version._version.Metadata != null)
                 {
                     _version.Metadata ??= new List<MetadataType>();
-                    foreach (var cmd in version._version.Metadata)
-                        _version.Metadata.Add(cmd);
+                    foreach (var metadata in version._version.Metadata)
+                        _version.Metadata.Add(metadata);
                 }
 
                 // Wenn es einen gemeinsamen Vorgänger gibt, nur Blobs kopieren, die nicht bereits in den gemeinsamen Vorgängern auftauchen

@@ -80,9 +80,9 @@ namespace Quanedex.ApplicationManagement.Feed
         {
             CheckNotExported();
 
-            var dir = System.IO.Path.GetDirectoryName(path);
+            var dir = Path.GetDirectoryName(path);
             if (dir != null)
-                System.IO.Directory.CreateDirectory(dir);
+                Directory.CreateDirectory(dir);
             
             using (var stream = File.Create(path))
             using (var archive = new ZipArchive(stream, ZipArchiveMode.Create))
@@ -95,7 +95,7 @@ namespace Quanedex.ApplicationManagement.Feed
 
                     var entryName = Uri.UnescapeDataString(rootUri.MakeRelativeUri(fileUri).ToString());
                     var nameSplit = entryName.Split('/'); // note: MakeRelativeUri uses '/' on Windows too
-                    if (useGlobalBlobs && nameSplit.Length > 1 && nameSplit[1] == "blob")
+                    if (useGlobalBlobs && nameSplit.Length > 1 && nameSplit[1] == FeedNames.BlobDirectory)
                         entryName = entryName.Substring(entryName.IndexOf('/') + 1);
 
                     // ensure no duplicate entry names result

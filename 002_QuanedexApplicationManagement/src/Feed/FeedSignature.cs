@@ -64,11 +64,11 @@ namespace Quanedex.ApplicationManagement.Feed
 
             var signedXml = new SignedXml(xmlDoc);
 
-            var nodeList = xmlDoc.SelectSingleNode("/*/*[local-name()='Signature']") as XmlElement;
-            if (nodeList == null)
+            var signatureElement = xmlDoc.SelectSingleNode("/*/*[local-name()='Signature']") as XmlElement;
+            if (signatureElement == null)
                 throw new CryptographicException("Das Dokument ist nicht signiert");
 
-            signedXml.LoadXml(nodeList);
+            signedXml.LoadXml(signatureElement);
 
             return signedXml.CheckSignature(key);
         }

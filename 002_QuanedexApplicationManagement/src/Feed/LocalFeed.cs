@@ -27,7 +27,7 @@ namespace Quanedex.ApplicationManagement.Feed
 				throw;
 			}
 
-			var chanList = _archive.Entries.Where(x => x.FullName.StartsWith(feedName + "/channel/") && x.Name.EndsWith(".xml")).ToList();
+			var chanList = _archive.Entries.Where(x => x.FullName.StartsWith(feedName + "/" + FeedNames.ChannelDirectory + "/") && x.Name.EndsWith(".xml")).ToList();
 			if (chanList.Count == 1)
 			{
 				OverrideChannel = Path.GetFileNameWithoutExtension(chanList[0].Name);
@@ -39,7 +39,7 @@ namespace Quanedex.ApplicationManagement.Feed
 		{
 			_archive.Dispose();
 		}
-		public bool Available => _archive.GetEntry(ZipPathCombine(_feedName, "feed.xml")) != null;
+		public bool Available => _archive.GetEntry(ZipPathCombine(_feedName, FeedNames.Feed)) != null;
 
 		public bool Online => false;
 
@@ -52,7 +52,7 @@ namespace Quanedex.ApplicationManagement.Feed
 
 		public Task<FeedType> LoadFeedAsync(CancellationToken ct = default)
 		{
-			var entry = _archive.GetEntry(ZipPathCombine(_feedName, "feed.xml"));
+			var entry = _archive.GetEntry(ZipPathCombine(_feedName, FeedNames.Feed));
 			if (entry == null)
 			{
 				throw new ApplicationManagementException(ErrorCode.FeedApplicationNotFound, "Anwendung " + _feedName + " nicht in Feed");

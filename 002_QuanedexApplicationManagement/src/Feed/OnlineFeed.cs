@@ -60,7 +60,7 @@ namespace Quanedex.ApplicationManagement.Feed
 
         public async Task<FeedType> LoadFeedAsync(CancellationToken ct = default)
         {
-            using Stream stream = await GetStreamAsync("feed.xml", ErrorCode.FeedEmpty, ct);
+            using Stream stream = await GetStreamAsync(FeedNames.Feed, ErrorCode.FeedEmpty, ct);
             return FeedSerializer.DeserializeFeedType(stream, _keyProvider);
         }
 

@@ -23,7 +23,7 @@ namespace Quanedex.ApplicationManagement.Integration
         public static void RequireReboot()
         {
             // The marker alone is the whole message.
-            Console.WriteLine($"##dlverctl_require_reboot");
+            Console.WriteLine("##dlverctl_require_reboot");
         }
 
         /// <summary>
