@@ -19,7 +19,7 @@ namespace Quanedex.ApplicationManagement.Configuration
         private static readonly XmlSerializer ApplicationTypeSerializer = new XmlSerializer(typeof(Configuration.V1.ApplicationType));
 
         /// <summary>
-        /// Der XML-Serializer für den VersionContent
+        /// Der XML-Serializer für die VersionInfo
         /// </summary>
         private static readonly XmlSerializer VersionInfoTypeSerializer = new XmlSerializer(typeof(Configuration.V1.VersionInfoType));
 
@@ -55,7 +55,7 @@ namespace Quanedex.ApplicationManagement.Configuration
         /// Deserialisiert die Versions-Metadaten
         /// </summary>
         /// <param name="input">Der Eingabestrom</param>
-        public static VersionInfoType DeserializeVersionContentType(Stream input)
+        public static VersionInfoType DeserializeVersionInfoType(Stream input)
         {
             return Mappings.Map(Deserialize<Configuration.V1.VersionInfoType>(input, VersionInfoTypeSerializer));
         }

@@ -23,8 +23,7 @@ namespace Quanedex.ApplicationManagement.Connector
                     return windows;
             }
 
-            var result = await LaunchProcessAsync(origin, dataDirectory, currentProcessIsVerctl, elevate: true, finder);
-            return result;
+            return await LaunchProcessAsync(origin, dataDirectory, currentProcessIsVerctl, elevate: true, finder);
         }
 
         public static Task<VerctlConnector> StartAsync(RequestOriginType origin, string dataDirectory, bool currentProcessIsVerctl, VerctlFinder finder = null)

@@ -326,19 +326,19 @@ namespace Quanedex.ApplicationManagement.Integration
                     List<CheckForUpdatesRequestTargetType> updateTargets = GetUpdateTargets()
                         .Select(CreateUpdateRequest)
                         .ToList();
-                    CheckForUpdatesResponseType respType = await connector.GetInterface().RequestAsync(
+                    CheckForUpdatesResponseType response = await connector.GetInterface().RequestAsync(
                         new CheckForUpdatesRequestType(updateTargets)
                         {
                             Flags = new List<FlagType>
                             {
-                                new("IgnoreUnavailableApplications", true),
+                                new(RequestFlags.IgnoreUnavailableApplicationsFlag, true),
                             },
                         },
                         ct);
 
                     // Each entry is one application with pending updates, so Count counts
                     // applications, not versions.
-                    List<CheckForUpdatesResponseTargetType> updates = respType.Target!;
+                    List<CheckForUpdatesResponseTargetType> updates = response.Target!;
 
                     // A failed download is reported through the hook and Exception but does not
                     // end the check; status and UpdatesAvailable still reflect the updates found.
@@ -366,10 +366,10 @@ namespace Quanedex.ApplicationManagement.Integration
 
                     // Each target's last listed update is passed as its target version, with empty
                     // metadata when none came back.
-                    foreach (CheckForUpdatesResponseTargetType x in updates)
+                    foreach (CheckForUpdatesResponseTargetType update in updates)
                     {
-                        UpdateType lastUpdate = x.Updates.Last();
-                        OnUpdateFound(x.Application, lastUpdate.Version, lastUpdate.Metadata ?? Enumerable.Empty<MetadataType>());
+                        UpdateType lastUpdate = update.Updates.Last();
+                        OnUpdateFound(update.Application, lastUpdate.Version, lastUpdate.Metadata ?? Enumerable.Empty<MetadataType>());
                     }
                 }
             }
@@ -408,14 +408,14 @@ namespace Quanedex.ApplicationManagement.Integration
             out EmbeddedUpdateError errorMessage)
         {
             // The tool's path is looked up on every launch.
-            var gtf = new GuiToolFinder(new VerctlFinder(true));
-            if (!gtf.Found)
+            var toolFinder = new GuiToolFinder(new VerctlFinder(true));
+            if (!toolFinder.Found)
             {
                 errorMessage = new EmbeddedUpdateError("Die Update-Anwendung wurde nicht gefunden.", false);
                 return false;
             }
 
-            var startInfo = new ProcessStartInfo(gtf.Path)
+            var startInfo = new ProcessStartInfo(toolFinder.Path)
             {
                 Arguments = LegacyPathUtils.CombineArguments(args),
             };
@@ -486,11 +486,11 @@ namespace Quanedex.ApplicationManagement.Integration
                     // delay throws and ends the loop.
                     StatusText = "Update-Suche abgebrochen";
                 }
-                catch (Exception x)
+                catch (Exception ex)
                 {
-                    OnUpdateException(x, false);
+                    OnUpdateException(ex, false);
                     StatusText = "Update-Fehler";
-                    Exception = x;
+                    Exception = ex;
                 }
 
                 // Reset after success and failure alike so no stale busy state or percentage
@@ -531,8 +531,8 @@ namespace Quanedex.ApplicationManagement.Integration
 
             if (AdditionalUpdateApplicationNames is not null)
             {
-                foreach (string n in AdditionalUpdateApplicationNames)
-                    yield return n;
+                foreach (string name in AdditionalUpdateApplicationNames)
+                    yield return name;
             }
         }
 
@@ -563,24 +563,24 @@ namespace Quanedex.ApplicationManagement.Integration
                     if (task.Status.Progress.Value > 0)
                     {
                         TaskStatus status = task.Status;
-                        var s = new StringBuilder("Lade Updates...");
-                        s.Append(" (").Append(status.Progress!.Value).Append(" %");
+                        var text = new StringBuilder("Lade Updates...");
+                        text.Append(" (").Append(status.Progress!.Value).Append(" %");
                         if (ShowDownloadedBytesInStatus)
                         {
                             if (status.DownloadCompletedBytes is not null && status.DownloadTotalBytes is not null)
                             {
-                                s.Append(", ")
+                                text.Append(", ")
                                     .AppendSize(status.DownloadCompletedBytes.Value)
                                     .Append(" von ")
                                     .AppendSize(status.DownloadTotalBytes.Value);
 
                                 if (status.DownloadBytesPerSecond is not null)
-                                    s.Append(", ").AppendSize(status.DownloadBytesPerSecond.Value).Append("/s");
+                                    text.Append(", ").AppendSize(status.DownloadBytesPerSecond.Value).Append("/s");
                             }
                         }
 
-                        s.Append(')');
-                        StatusText = s.ToString();
+                        text.Append(')');
+                        StatusText = text.ToString();
                         Progress = status.Progress!.Value;
                         return;
                     }

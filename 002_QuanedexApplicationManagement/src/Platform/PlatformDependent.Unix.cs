@@ -30,8 +30,7 @@ namespace Quanedex.ApplicationManagement.Platform
             {
                 // The configuration file is read on the first GetGlobalConfigurationValue call and
                 // kept, so edits made after that are not seen by this instance.
-                _globalConfiguration = new System.Lazy<System.Collections.Generic.Dictionary<string, string>>(
-                    () => ReadGlobalConfiguration());
+                _globalConfiguration = new Lazy<Dictionary<string, string>>(ReadGlobalConfiguration);
             }
             
             public override string GetExecutingPath()
@@ -62,7 +61,7 @@ namespace Quanedex.ApplicationManagement.Platform
                 return "/home";
             }
 
-            private static readonly string[] _homeDirAllowedPaths = new[]
+            private static readonly string[] HomeDirAllowedPaths = new[]
             {
                 ".config", // XDG Config
             };
@@ -92,7 +91,7 @@ namespace Quanedex.ApplicationManagement.Platform
                             {
                                 // Reached only for absolute home folders longer than "/", so a
                                 // home of exactly "/" adds nothing.
-                                foreach(var allowedSubDir in _homeDirAllowedPaths)
+                                foreach(var allowedSubDir in HomeDirAllowedPaths)
                                 {
                                     yield return new AllowedPathSpec(Path.Combine(homeDir, allowedSubDir));
                                 }
@@ -165,7 +164,7 @@ namespace Quanedex.ApplicationManagement.Platform
                 // Existiert nur unter Windows
             }
             
-            private readonly System.Lazy<Dictionary<string, string>> _globalConfiguration;
+            private readonly Lazy<Dictionary<string, string>> _globalConfiguration;
             private const string GlobalConfigurationPath = "/etc/quanedex-appmg.conf";
 
             /// <summary>

@@ -128,7 +128,7 @@ namespace Quanedex.ApplicationManagement.Platform
                 // Special = FALSE leaves out system and service profiles. The query runs only when
                 // the sequence is enumerated, and entries with an empty SID or path are dropped.
                 using var profileQuery =
-                    new System.Management.ManagementObjectSearcher(
+                    new ManagementObjectSearcher(
                         "SELECT LocalPath, SID FROM Win32_UserProfile WHERE Special = FALSE AND SID IS NOT NULL AND LocalPath IS NOT NULL");
                 using var profiles = profileQuery.Get();
                 foreach (var profile in profiles)
@@ -275,8 +275,7 @@ namespace Quanedex.ApplicationManagement.Platform
             public override IEnumerable<string> GetCurrentPath()
             {
                 // Splits on ';' and drops empty entries; an unset PATH gives an empty sequence.
-                var value = System.Environment.GetEnvironmentVariable("PATH")?.Split(new[]{';'}, System.StringSplitOptions.RemoveEmptyEntries) ?? Enumerable.Empty<string>();
-                return value;
+                return System.Environment.GetEnvironmentVariable("PATH")?.Split(new[]{';'}, System.StringSplitOptions.RemoveEmptyEntries) ?? Enumerable.Empty<string>();
             }
 
             public override IEnumerable<string> GetCommonApplicationInstallLocations()

@@ -160,7 +160,7 @@ namespace Quanedex.ApplicationManagement.Update
 
             using (var fileStream = File.OpenRead(VersionInfoPath))
             {
-                return ConfigurationSerializer.DeserializeVersionContentType(fileStream);
+                return ConfigurationSerializer.DeserializeVersionInfoType(fileStream);
             }
         }
     }

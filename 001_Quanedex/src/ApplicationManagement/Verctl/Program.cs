@@ -378,7 +378,7 @@ Weitere Informationen über die Benutzung dieses Programms finden Sie in unserem
             if (_cli.HasFlag("ensure-present"))
             {
                 reportChanges = true;
-                _info.RequestFlags.Add(new FlagType("EnsurePresent", true));
+                _info.RequestFlags.Add(new FlagType(RequestFlags.EnsurePresentFlag, true));
             }
 
             if (applications.Count == 0)
