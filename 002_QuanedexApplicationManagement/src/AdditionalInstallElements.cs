@@ -38,11 +38,11 @@ namespace Quanedex.ApplicationManagement
             {
                 switch (item)
                 {
-                    case InstalledAdditionalFileType fi:
-                        _previousAdditionalFileSet.Add(fi.Path);
+                    case InstalledAdditionalFileType fileType:
+                        _previousAdditionalFileSet.Add(fileType.Path);
                         break;
-                    case InstalledRegistryKeyType rk:
-                        _previousAdditionalRegistryKeySet.Add(rk.Path);
+                    case InstalledRegistryKeyType regKeyType:
+                        _previousAdditionalRegistryKeySet.Add(regKeyType.Path);
                         break;
                     default:
                         throw new InvalidInputException("Unbekannter Elementtyp");
@@ -110,20 +110,20 @@ namespace Quanedex.ApplicationManagement
         /// </summary>
         public void Undo()
         {
-            var storedFileUpdates = new HashSet<string>(_currentAdditionalFileSet);
-            storedFileUpdates.ExceptWith(_previousAdditionalFileSet);
+            var obsoleteFiles = new HashSet<string>(_currentAdditionalFileSet);
+            obsoleteFiles.ExceptWith(_previousAdditionalFileSet);
 
-            foreach (var path in storedFileUpdates)
+            foreach (var path in obsoleteFiles)
             {
                 RemoveObsoleteFile(path);
             }
 
-            var storedRegistryKeyUpdates = new HashSet<string>(_currentAdditionalRegistryKeySet);
-            storedRegistryKeyUpdates.ExceptWith(_previousAdditionalRegistryKeySet);
+            var obsoleteRegKeys = new HashSet<string>(_currentAdditionalRegistryKeySet);
+            obsoleteRegKeys.ExceptWith(_previousAdditionalRegistryKeySet);
 
-            foreach (var previousInstallPath in storedRegistryKeyUpdates)
+            foreach (var path in obsoleteRegKeys)
             {
-                RemoveObsoleteRegistryKey(previousInstallPath);
+                RemoveObsoleteRegistryKey(path);
             }
         }
 

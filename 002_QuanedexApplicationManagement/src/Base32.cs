@@ -22,16 +22,16 @@ namespace Quanedex.ApplicationManagement
                 // Reads two bytes into a 16-bit window so that a 5-bit group can cross a byte
                 // edge; past the last byte the low half stays zero. Example: the single byte 0xFF
                 // yields groups 31 and 28, written as 74.
-                int idx = data[bitPos / 8] << 8;
+                int word = data[bitPos / 8] << 8;
 
                 if (bitPos / 8 + 1 < data.Length)
                 {
-                    idx |= data[bitPos / 8 + 1];
+                    word |= data[bitPos / 8 + 1];
                 }
 
-                idx = (idx >> (16 - (bitPos % 8) - 5)) & 0x1F;
+                word = (word >> (16 - (bitPos % 8) - 5)) & 0x1F;
 
-                result.Append(Base32Chars[idx]);
+                result.Append(Base32Chars[word]);
             }
 
             return result.ToString();
