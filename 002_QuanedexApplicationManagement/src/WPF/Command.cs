@@ -9,11 +9,7 @@ namespace Quanedex.ApplicationManagement.WPF
         private readonly Action<object?> _action;
         private bool _enabled = true;
 
-        public Command(Action action) : this(_ =>
-        {
-            action();
-            return;
-        }) { }
+        public Command(Action action) : this(_ => action()) { }
 
         public Command(Action<object?> action)
         {

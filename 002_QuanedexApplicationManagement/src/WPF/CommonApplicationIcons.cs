@@ -11,8 +11,8 @@ namespace Quanedex.ApplicationManagement.WPF
 
         public static readonly Dictionary<string, string> ImageNames = new()
         {
-            ["application-management-win"] = "logo-setup.png",
-            ["application-management-linux"] = "logo-setup.png",
+            [CommonApplications.ApplicationManagementWin.Name] = "logo-setup.png",
+            [CommonApplications.ApplicationManagementLinux.Name] = "logo-setup.png",
         };
 
         // WPF requires everything to run on the UI thread, so this shouldn't suffer contention issues either.

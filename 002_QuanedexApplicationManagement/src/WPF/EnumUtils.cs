@@ -58,7 +58,7 @@ namespace Quanedex.ApplicationManagement.WPF
 
         public override bool Equals(object? obj)
         {
-            return obj is EnumValue<TEnum> atE && Equals(atE);
+            return obj is EnumValue<TEnum> other && Equals(other);
         }
 
         public override int GetHashCode()

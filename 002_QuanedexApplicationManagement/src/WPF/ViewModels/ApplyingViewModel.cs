@@ -185,10 +185,10 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
                 var flags = new ResultFlags();
                 try
                 {
-                    var elevatedConnections = Apps.Any(x =>
+                    var requiresExplicitElevation = Apps.Any(x =>
                         x.Action == UpdateAction.Install || x.Action == UpdateAction.Uninstall);
 
-                    var connector = await _info.GetElevatedConnectorAsync(elevatedConnections);
+                    var connector = await _info.GetElevatedConnectorAsync(requiresExplicitElevation);
                     await AcceptLegalAgreementsAsync(connector);
 
                     foreach (var group in Apps.GroupBy(x => x.Action))

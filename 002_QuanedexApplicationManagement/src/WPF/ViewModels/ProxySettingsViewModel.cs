@@ -22,15 +22,15 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
         {
             _proxyProvider = HttpProxyConfiguration.CreateProvider();
 
-            var p = _proxyProvider.GetProxyConfiguration();
+            var configuration = _proxyProvider.GetProxyConfiguration();
 
-            if (p.IsProxyConfigured)
+            if (configuration.IsProxyConfigured)
             {
                 UseProxy = true;
-                Port = p.Port.ToString();
-                UseHttps = p.UseHttps;
-                Host = p.Host;
-                UserName = p.Username;
+                Port = configuration.Port.ToString();
+                UseHttps = configuration.UseHttps;
+                Host = configuration.Host;
+                UserName = configuration.Username;
             }
 
             if (!_proxyProvider.CanSave)

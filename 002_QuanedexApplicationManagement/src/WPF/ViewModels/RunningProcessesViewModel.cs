@@ -35,7 +35,7 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
 
         private readonly ApplyingViewModel _applying;
         private readonly IReadOnlyCollection<RunningProcessesDirectory> _directoryPaths;
-        private readonly Timer _perodicTimer;
+        private readonly Timer _periodicTimer;
         private readonly object _lock = new();
 
         private bool _confirmed;
@@ -46,7 +46,7 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
         {
             _applying = applying;
             _directoryPaths = directoryPaths;
-            _perodicTimer = new Timer(_ => { PeriodicCheck(); }, null, Timeout.Infinite, Timeout.Infinite);
+            _periodicTimer = new Timer(_ => { PeriodicCheck(); }, null, Timeout.Infinite, Timeout.Infinite);
             CancelCommand = new Command(() => { WpfApp.Current.Shutdown(); });
             ConfirmCommand = new Command(() =>
             {
@@ -100,7 +100,7 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
 
         public void StartPeriodicCheck()
         {
-            _perodicTimer.Change(CheckMilliseconds, CheckMilliseconds);
+            _periodicTimer.Change(CheckMilliseconds, CheckMilliseconds);
         }
 
         public bool CheckForRunningProcesses()
@@ -167,7 +167,7 @@ namespace Quanedex.ApplicationManagement.WPF.ViewModels
                 }
                 _confirmed = true;
 
-                _perodicTimer.Dispose();
+                _periodicTimer.Dispose();
                 ViewManager.Show(_applying);
                 _applying.Restart();
             }

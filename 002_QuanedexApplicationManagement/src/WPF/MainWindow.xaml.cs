@@ -7,7 +7,7 @@ using Quanedex.ApplicationManagement.WPF.ViewModels;
 namespace Quanedex.ApplicationManagement.WPF
 {
     /// <summary>
-    /// Interaktionslogik für Mainwindow.xaml
+    /// Interaktionslogik für MainWindow.xaml
     /// </summary>
     public partial class MainWindow : Window
     {
