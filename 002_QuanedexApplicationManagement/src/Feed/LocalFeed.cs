@@ -27,7 +27,7 @@ namespace Quanedex.ApplicationManagement.Feed
 				throw;
 			}
 
-			var chanList = _archive.Entries.Where(x => x.FullName.StartsWith(feedName + "/" + FeedNames.ChannelDirectory + "/") && x.Name.EndsWith(".xml")).ToList();
+			var chanList = _archive.Entries.Where(x => x.FullName.StartsWith(ZipPathCombine(feedName, FeedNames.ChannelDirectory + "/")) && x.Name.EndsWith(".xml")).ToList();
 			if (chanList.Count == 1)
 			{
 				OverrideChannel = Path.GetFileNameWithoutExtension(chanList[0].Name);

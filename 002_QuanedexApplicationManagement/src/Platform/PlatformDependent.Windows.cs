@@ -77,13 +77,10 @@ namespace Quanedex.ApplicationManagement.Platform
                     // Proxy-Einstellungen sind auch als benutzerabhängige Optionen vorgesehen
                     using var userKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Quanedex\ApplicationManagement");
                     var value = userKey?.GetValue(name)?.ToString();
-                    if (value == null)
+                    if (value != null)
                     {
-                        using var machineKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quanedex\ApplicationManagement");
-                        value = machineKey?.GetValue(name)?.ToString();
+                        return value;
                     }
-
-                    return value;
                 }
 
                 using var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quanedex\ApplicationManagement");

@@ -110,9 +110,7 @@ namespace Quanedex.ApplicationManagement.Verctl
             {
                 try
                 {
-                    var rootPath = t.Path;
-                    if (rootPath == ".")
-                        rootPath = Path.GetDirectoryName(_targetConfigurationPath);
+                    var rootPath = GetRootPath(t);
                     if (rootPath == null || !Directory.Exists(rootPath))
                         continue;
                     _cachedAvailableApplications.Add(new Application(rootPath));
@@ -202,12 +200,16 @@ namespace Quanedex.ApplicationManagement.Verctl
                 return false;
 
             var fsHelper = PlatformDependent.Get().GetFileSystemHelper();
-            // AddAvailableApplication stores the folder of the target configuration as ".".
-            var srcDir = Path.GetDirectoryName(_targetConfigurationPath);
-            TargetConfiguration.Targets?.RemoveAll(x => fsHelper.PathsEqual(x.Path == "." ? srcDir : x.Path, rootPath));
+            TargetConfiguration.Targets?.RemoveAll(x => fsHelper.PathsEqual(GetRootPath(x), rootPath));
 
             return SaveTargetConfiguration();
         }
+
+        /// <summary>
+        /// AddAvailableApplication stores the folder of the target configuration as ".".
+        /// </summary>
+        private string GetRootPath(TargetType target) =>
+            target.Path == "." ? Path.GetDirectoryName(_targetConfigurationPath) : target.Path;
 
         private bool SaveTargetConfiguration()
         {
